@@ -38,13 +38,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
         private void SetTimeshiftingState()
         {
-			int mode;
+			int mode = 0;
 			IPVSFeatureManager featurecopy;
 
 			try
 			{ 
 				featurecopy = new PVSConfigSingletonClass();
-				featurecopy.GetFeatureAsBOOL("AllowTrickPlay", out mode);
+				featurecopy.GetFeatureAsBOOL("AllowTrickPlay", ref mode);
 				if( !Convert.ToBoolean(mode) )
 				{
 					TimeshiftingTitle.ForeColor = WebAdminHelper.DISABLED_GRAY;
@@ -61,13 +61,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 		private void SetStreamingServerState()
 		{
-			int mode;
+			int mode = 0;
 			IPVSFeatureManager featurecopy;
 
 			try
 			{
 	            featurecopy = new PVSConfigSingletonClass();
-	            featurecopy.GetFeatureAsBOOL("AllowWindowsMediaStreaming", out mode);
+	            featurecopy.GetFeatureAsBOOL("AllowWindowsMediaStreaming", ref mode);
 				if( !Convert.ToBoolean(mode) )
 				{
 					StreamingServerTitle.ForeColor = WebAdminHelper.DISABLED_GRAY;

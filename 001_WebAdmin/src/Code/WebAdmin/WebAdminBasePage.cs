@@ -45,10 +45,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		//methods
 		protected override void OnInit(EventArgs e)
 		{
-			int remoteEnabled;
+			int remoteEnabled = 0;
 
 			PVSConfigSingletonClass configCopy = new PVSConfigSingletonClass();
-			configCopy.GetFeatureAsBOOL("AllowRemoteWebAccess", out remoteEnabled);
+			configCopy.GetFeatureAsBOOL("AllowRemoteWebAccess", ref remoteEnabled);
 			if(remoteEnabled == 0 && !IsLocalIP())
 			{
 				// show disabled warning & stop.
@@ -105,10 +105,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				return;
 			}
 
-			int remoteEnabled;
+			int remoteEnabled = 0;
 			IPVSFeatureManager featurecopy;
 			PVSConfigSingletonClass configCopy = new PVSConfigSingletonClass();
-			configCopy.GetFeatureAsBOOL("AllowRemoteWebAccess", out remoteEnabled);
+			configCopy.GetFeatureAsBOOL("AllowRemoteWebAccess", ref remoteEnabled);
 			if(remoteEnabled == 0 && !IsLocalIP())
 			{
 				// show disabled warning & stop.
@@ -119,9 +119,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			// instantiate and setup and add the sidebar control
 			WebAdminSidebar sidebar = (WebAdminSidebar)this.LoadControl("controls\\WebAdminSidebar.ascx");
 			sidebar.PageTitleImageSrc = PageTitleImageSrc;
-			string status;
+			string status = null;
 			featurecopy = new PVSConfigSingletonClass();
-			featurecopy.GetFeature("Status", out status);
+			featurecopy.GetFeature("Status", ref status);
 			if(status == WebAdminHelper.LicenseMode.Paid.ToString())
 				sidebar.LicenseModeImageSrc = WebAdminImageHeaders.RegisteredImageHeader;
 			else

@@ -118,13 +118,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
         private void SetShowSqueezeState()
 		{
-			int mode;
+			int mode = 0;
 			IPVSFeatureManager featurecopy;
 
 			try
 			{ 
 				featurecopy = new PVSConfigSingletonClass();
-				featurecopy.GetFeatureAsBOOL("AllowRecompression", out mode);
+				featurecopy.GetFeatureAsBOOL("AllowRecompression", ref mode);
                 if (Convert.ToBoolean(mode))
                 {
                     //ready to squeeze
@@ -159,13 +159,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 	
 		private void SetProgramGuideState()
 		{
-			int mode;
+			int mode = 0;
 			IPVSFeatureManager featurecopy;
 
 			try
 			{ 
 				featurecopy = new PVSConfigSingletonClass();
-				featurecopy.GetFeatureAsBOOL("ShowRalnoviaDotNetWebAdminUI", out mode);
+				featurecopy.GetFeatureAsBOOL("ShowRalnoviaDotNetWebAdminUI", ref mode);
 				if (Convert.ToBoolean(mode))
 				{
                     ProgramGuideButtonAnchor.HRef = "..\\" + WebAdminLinks.ProgramGuide;
@@ -198,11 +198,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
 	
 		private void SetLogoutState()
 		{
-            string securityEnabled;
+            string securityEnabled = null;
 
             PVSConfigSingletonClass config = new PVSConfigSingletonClass();
 
-            config.GetProperty("Security", out securityEnabled);
+            config.GetProperty("Security", ref securityEnabled);
 			
 			if( securityEnabled == "FALSE" )
 			{
@@ -252,21 +252,21 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			string              activeRecordings        = string.Empty;            
 			string              liveSessions			= string.Empty;
 			string              upcomingRecordings      = string.Empty;
- 			string              propValue;
+ 			string              propValue = null;
 
-			uint                count;
+			uint                count = 0;
             DateTime            StartTime               = DateTime.Today;
             DateTime            EndTime                 = DateTime.Today;
             
-            PVSSchedulerLib.SSRecording         activeRecording;
-			PVSSchedulerLib.SSRecording         upcomingRecording;
+            PVSSchedulerLib.SSRecording         activeRecording = null;
+			PVSSchedulerLib.SSRecording         upcomingRecording = null;
 
 
 			try 
 			{
                 PVSSchedulerLib.SSRecordingCollection rcolcoll = new PVSSchedulerLib.SSRecordingCollectionClass();
                 SSPropsCollection  sessions = new SSPropsCollectionClass();
-                _liveTVManager.GetSessions(out liveSessions);
+                _liveTVManager.GetSessions(ref liveSessions);
 			    sessions.Deserialize(liveSessions);
 				sessions.GetCount(out count);
 				if( count > 0 )
@@ -276,38 +276,38 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				} 
 				else
 				{
-                    _dispatcher.GetActiveRecordings(out activeRecordings);
+                    _dispatcher.GetActiveRecordings(ref activeRecordings);
                     rcolcoll.Deserialize(activeRecordings);
-                    rcolcoll.GetCount(out count);
+                    rcolcoll.GetCount(ref count);
 
                     if (count > 0) 
 					{
 						_messageText = "Currently Recording: ";
-                        ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, out activeRecording);
-						activeRecording.GetProperty("DisplayTitle", out propValue);
+                        ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, ref activeRecording);
+						activeRecording.GetProperty("DisplayTitle", ref propValue);
 						_currentStatus = propValue;
-						activeRecording.GetProperty("Channel", out propValue);
+						activeRecording.GetProperty("Channel", ref propValue);
 						_channel = string.Concat("Channel ", propValue);
-						activeRecording.GetProperty("Rules", out propValue);
-						WebAdminHelper.GetRecordingBeginEndTime(activeRecording, out StartTime, out EndTime);
+						activeRecording.GetProperty("Rules", ref propValue);
+						WebAdminHelper.GetRecordingBeginEndTime(activeRecording, ref StartTime, ref EndTime);
 						_date = StartTime.Date.ToShortDateString();
 						_time = string.Concat(StartTime.ToShortTimeString(), "-", EndTime.ToShortTimeString());
 					}
 					else
 					{
-                        _scheduler.GetUpcomingRecordings(out upcomingRecordings);
+                        _scheduler.GetUpcomingRecordings(ref upcomingRecordings);
                         rcolcoll.Deserialize(upcomingRecordings);
-                        rcolcoll.GetCount(out count);
+                        rcolcoll.GetCount(ref count);
                         _messageText = "What's up: ";
                         if (count > 0)
                         {
-                            ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, out upcomingRecording);
-                            upcomingRecording.GetProperty("DisplayTitle", out propValue);
+                            ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, ref upcomingRecording);
+                            upcomingRecording.GetProperty("DisplayTitle", ref propValue);
                             _currentStatus = propValue;
-                            upcomingRecording.GetProperty("Channel", out propValue);
+                            upcomingRecording.GetProperty("Channel", ref propValue);
                             _channel = string.Concat("Channel ", propValue);
-                            upcomingRecording.GetProperty("Rules", out propValue);
-                            WebAdminHelper.GetRecordingBeginEndTime(upcomingRecording, out StartTime, out EndTime);
+                            upcomingRecording.GetProperty("Rules", ref propValue);
+                            WebAdminHelper.GetRecordingBeginEndTime(upcomingRecording, ref StartTime, ref EndTime);
                             _date = StartTime.Date.ToShortDateString();
                             _time = string.Concat(StartTime.ToShortTimeString(), "-", EndTime.ToShortTimeString());
                         }

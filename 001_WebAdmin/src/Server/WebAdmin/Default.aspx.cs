@@ -117,7 +117,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 				ralnoviaKey.SetValue("", 1);
 			}
 			catch {
-				Trace.WriteLine("Could not make ralnovia.net trusted site.");
+				System.Diagnostics.Trace.WriteLine("Could not make ralnovia.net trusted site.");
 			}
 		}
 		#region Web Form Designer generated code

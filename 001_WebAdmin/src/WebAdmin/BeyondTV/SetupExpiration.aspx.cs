@@ -117,9 +117,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
             foreach (String rootDrive in driveLettersToFolders.Keys)
             {
                 DriveInfo driveInfoObject = new DriveInfo(rootDrive);
-                if (driveInfoObject.Type == DriveType.Fixed
-                    || driveInfoObject.Type == DriveType.Network
-                    || driveInfoObject.Type == DriveType.NoRootDirectory)
+                if (driveInfoObject.DriveType == DriveType.Fixed
+                    || driveInfoObject.DriveType == DriveType.Network
+                    || driveInfoObject.DriveType == DriveType.NoRootDirectory)
                 {
                     // skip drives that can't be managed
                     RalnoVia.BeyondTV.Library.DriveLimitProps limitGroup = _expMgr.GetDriveLimitsByName(rootDrive, _libraryMgr.GetManagedMedia());
@@ -137,14 +137,14 @@ namespace RalnoVia.BeyondTV.WebAdmin
                         cell = new HtmlTableCell();
                         labelObject = new Label();
                         labelObject.Text = "Total Disk Space: "
-                            + Convert.ToString(driveInfoObject.Size / 1024 / 1024)
+                            + Convert.ToString(driveInfoObject.TotalSize / 1024 / 1024)
                             + " MB";
                         cell.Controls.Add(labelObject);
                         cell.Controls.Add(new LiteralControl("<br>"));
 
                         labelObject = new Label();
                         labelObject.Text = "Total Free Space: "
-                            + Convert.ToString(driveInfoObject.FreeSpace / 1024 / 1024)
+                            + Convert.ToString(driveInfoObject.TotalFreeSpace / 1024 / 1024)
                             + " MB";
                         cell.Controls.Add(labelObject);
                         cell.Controls.Add(new LiteralControl("<br>"));
@@ -301,9 +301,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
             try
             {
                 DriveInfo driveInfoObject = new DriveInfo(driveName);
-                if (driveInfoObject.Type != DriveType.Fixed
-                    && driveInfoObject.Type != DriveType.Network
-                    && driveInfoObject.Type != DriveType.NoRootDirectory)
+                if (driveInfoObject.DriveType != DriveType.Fixed
+                    && driveInfoObject.DriveType != DriveType.Network
+                    && driveInfoObject.DriveType != DriveType.NoRootDirectory)
                 {
                     SetFailureMessage(DRIVE_NOT_FIXED);
                     ShowDrivePanel();
@@ -322,8 +322,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 }
 
                 DriveLabel.Text = driveName;
-                TotalSpaceLabel.Text = Convert.ToString(driveInfoObject.Size / 1024 / 1024) + " MB";
-                TotalFreeSpaceLabel.Text = Convert.ToString(driveInfoObject.FreeSpace / 1024 / 1024) + " MB";
+                TotalSpaceLabel.Text = Convert.ToString(driveInfoObject.TotalSize / 1024 / 1024) + " MB";
+                TotalFreeSpaceLabel.Text = Convert.ToString(driveInfoObject.TotalFreeSpace / 1024 / 1024) + " MB";
                 InUseLabel.Text = Convert.ToString(limitGroup.OccupiedSpace / 1024 / 1024) + " MB";
                 AvailableLabel.Text = Convert.ToString(limitGroup.AvailableSpace / 1024 / 1024) + " MB";
 

@@ -39,23 +39,23 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		{
 			string lineupString;
 			
-			PVSChannelCollection2 cc;
+			PVSChannelCollection2 cc = null;
 
-			string strLineupName;
+			string strLineupName = null;
 			try
 			{
 				_config = new PVSConfigSingletonClass();
 
-				string strUserLineups;
-				_config.GetUserLineups(out strUserLineups);
+				string strUserLineups = null;
+				_config.GetUserLineups(ref strUserLineups);
 				_userLineups = new PVSLineupCollection2Class();
 				_userLineups.Deserialize(strUserLineups);
-				_userLineups.ItemByID(new System.Guid(Request.QueryString["guid"]), out cc);
+				_userLineups.ItemByID(new System.Guid(Request.QueryString["guid"]), ref cc);
 				//liststuff
 				_lineup = cc;
 
 				//label
-				_lineup.GetProperty("Name", out strLineupName);
+				_lineup.GetProperty("Name", ref strLineupName);
 				NameLabel.Text = strLineupName;
 				NameLabel.Visible = true;
 
@@ -113,12 +113,12 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				}
 				
 				string buffer;
-				string guid;
+				string guid = null;
 
 				_userLineups.Serialize(out buffer);
 				_config.SetUserLineups(buffer);
 
-				_lineup.GetProperty("Guid", out guid);
+				_lineup.GetProperty("Guid", ref guid);
 
 				Response.Redirect( "/SetupChannels.aspx?mode=edit&guid=" + guid );
 			}

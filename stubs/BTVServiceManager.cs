@@ -1,0 +1,72 @@
+// Stand-in for the BeyondTV service's service manager: it reports, starts, shuts down and terminates
+// the stand-in service program (this assembly run as BTVService.exe, see BTVServiceProgram), found by
+// the pid it writes to the data folder.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace BTVServiceManager
+{
+    public enum BTVServiceState
+    {
+        BTVServiceState_Running,
+        BTVServiceState_NotRunning
+    }
+}
+
+namespace RalnoVia.BeyondTV
+{
+    public class BTVServiceManager
+    {
+        public string[] IgnoredServices;
+
+        public global::BTVServiceManager.BTVServiceState State
+        {
+            get
+            {
+                return Running() != null ? global::BTVServiceManager.BTVServiceState.BTVServiceState_Running
+                                         : global::BTVServiceManager.BTVServiceState.BTVServiceState_NotRunning;
+            }
+        }
+
+        static Process Running()
+        {
+            string pid = Store.Read("service.pid");
+            if (pid == null) return null;
+            try
+            {
+                Process p = Process.GetProcessById(int.Parse(pid.Trim()));
+                return p.HasExited ? null : p;
+            }
+            catch (ArgumentException) { return null; }
+        }
+
+        public void Startup()
+        {
+            if (Running() != null) return;
+            string exe = new Uri(typeof(BTVServiceManager).Assembly.CodeBase).LocalPath;
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false };
+            psi.EnvironmentVariables["BTV_DATA"] = Store.Dir;
+            Process.Start(psi);
+            for (int i = 0; i < 100 && !File.Exists(Store.PathOf("service.ready")); i++) Thread.Sleep(100);
+        }
+
+        // Asks the service to stop (SIGTERM) and waits for it to end.
+        public void Shutdown()
+        {
+            Process p = Running();
+            if (p == null) return;
+            Process.Start("kill", p.Id.ToString()).WaitForExit();
+            p.WaitForExit(10000);
+        }
+
+        public void Terminate()
+        {
+            Process p = Running();
+            if (p == null) return;
+            p.Kill();
+            p.WaitForExit(10000);
+        }
+    }
+}
