@@ -6,15 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
-namespace BTVServiceManager
-{
-    public enum BTVServiceState
-    {
-        BTVServiceState_Running,
-        BTVServiceState_NotRunning
-    }
-}
-
 namespace RalnoVia.BeyondTV
 {
     public class BTVServiceManager

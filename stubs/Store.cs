@@ -49,7 +49,7 @@ namespace RalnoVia.BeyondTV
             string file = PathOf(name);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             string temp = file + "." + Guid.NewGuid().ToString("N");
-            File.WriteAllText(temp, text ?? "", Encoding.UTF8);
+            File.WriteAllText(temp, text ?? "", new UTF8Encoding(false));
             for (int tries = 0; ; tries++)
             {
                 try { if (File.Exists(file)) File.Delete(file); File.Move(temp, file); return; }

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BeyondTV.Tests
+{
+    // The site started the README way (001_WebAdmin/start) on its own port and data folder.
+    public class Site : IDisposable
+    {
+        public readonly int Port = 18080;
+        public readonly string DataDir = Run.TempDir();
+        readonly Process _start;
+
+        public Site()
+        {
+            var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(Run.Repo, "001_WebAdmin/start") + "\"")
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            psi.EnvironmentVariables["PORT"] = Port.ToString();
+            psi.EnvironmentVariables["BTV_DATA"] = DataDir;
+            _start = Process.Start(psi);
+            _start.StandardOutput.ReadLine();
+            for (int i = 0; ; i++)
+            {
+                try { new Browser(this).Get("/Login.aspx"); return; }
+                catch (WebException) when (i < 120) { System.Threading.Thread.Sleep(500); }
+            }
+        }
+
+        public void Dispose()
+        {
+            Process.Start("kill", _start.Id.ToString()).WaitForExit();
+            _start.WaitForExit(20000);
+        }
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<Site> { }
+
+    // A small browser for WebForms pages: keeps cookies, follows redirects, and posts a page's form
+    // back with its current field values (view state included), the given fields changed.
+    public class Browser
+    {
+        readonly Site _site;
+        readonly CookieContainer _cookies = new CookieContainer();
+        public string Html, Url;
+
+        public Browser(Site site) { _site = site; }
+
+        public string Get(string path) { return Send(path, null); }
+
+        // Posts the form of the last page fetched. A field with value null is left out.
+        public string Post(Dictionary<string, string> fields, string eventTarget = null)
+        {
+            var values = FormValues(Html);
+            if (eventTarget != null) { values["__EVENTTARGET"] = eventTarget; values["__EVENTARGUMENT"] = ""; }
+            foreach (var f in fields) values[f.Key] = f.Value;
+            var body = new StringBuilder();
+            foreach (var v in values)
+                if (v.Value != null) body.Append(body.Length == 0 ? "" : "&").Append(HttpUtility.UrlEncode(v.Key)).Append('=').Append(HttpUtility.UrlEncode(v.Value));
+            return Send(new Uri(Url).PathAndQuery, body.ToString());
+        }
+
+        // Security off lets the login page sign in at once.
+        public Browser SignIn() { Get("/Login.aspx"); return this; }
+
+        string Send(string path, string body)
+        {
+            var req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + _site.Port + path);
+            req.CookieContainer = _cookies;
+            req.Timeout = 60000;
+            if (body != null)
+            {
+                req.Method = "POST";
+                req.ContentType = "application/x-www-form-urlencoded";
+                byte[] data = Encoding.UTF8.GetBytes(body);
+                using (var s = req.GetRequestStream()) s.Write(data, 0, data.Length);
+            }
+            HttpWebResponse resp;
+            try { resp = (HttpWebResponse)req.GetResponse(); }
+            catch (WebException e) when (e.Response != null) { resp = (HttpWebResponse)e.Response; }
+            using (resp)
+            using (var r = new StreamReader(resp.GetResponseStream()))
+            {
+                Url = resp.ResponseUri.ToString();
+                Html = r.ReadToEnd();
+                if ((int)resp.StatusCode >= 500) throw new Exception(path + ": " + resp.StatusCode + "\n" + Html);
+                return Html;
+            }
+        }
+
+        static string Attr(string tag, string name)
+        {
+            var m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        static Dictionary<string, string> FormValues(string html)
+        {
+            var values = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(html, "<input[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string tag = m.Value, name = Attr(tag, "name"), type = (Attr(tag, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "image" || type == "button") continue;
+                if ((type == "checkbox" || type == "radio") && !Regex.IsMatch(tag, "\\schecked", RegexOptions.IgnoreCase)) continue;
+                values[name] = Attr(tag, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(html, "<select([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                string name = Attr(m.Groups[1].Value, "name");
+                var options = Regex.Matches(m.Groups[2].Value, "<option([^>]*)>", RegexOptions.IgnoreCase);
+                if (name == null || options.Count == 0) continue;
+                string value = null;
+                foreach (Match o in options) if (Regex.IsMatch(o.Value, "selected", RegexOptions.IgnoreCase)) value = Attr(o.Value, "value");
+                values[name] = value ?? Attr(options[0].Value, "value");
+            }
+            foreach (Match m in Regex.Matches(html, "<textarea([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                if (Attr(m.Groups[1].Value, "name") != null) values[Attr(m.Groups[1].Value, "name")] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            return values;
+        }
+    }
+}
