@@ -15,51 +15,51 @@ internal unsafe partial class Module
 	// call from our wrapper 
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void * @new(uint size);      // C++ Allocator	
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void delete(void * p);  // C++ Deallocator
 	
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static sbyte * sqlite_libencoding();
 	
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static sbyte * sqlite_libversion();
 	
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void sqlite_interrupt(void * db);  // Interrupt a command
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void Sleep(uint milliseconds);       // Threading sleep
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static uint GetTickCount();    // Get a Tick Count from Win32
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void * sqlite_open(sbyte * filename, int mode, sbyte ** errmsg);
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static void sqlite_close(void * db);
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static sbyte * _itoa(int value, sbyte * buffer, int radix);
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static int sqlite_last_insert_rowid(void * db);
 
 	[System.Security.SuppressUnmanagedCodeSecurity]
-	[MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("sqlite2"), MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public extern static int sqlite_changes(void * db);
 
 	// ***************************
