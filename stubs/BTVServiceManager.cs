@@ -33,12 +33,19 @@ namespace RalnoVia.BeyondTV
             catch (ArgumentException) { return null; }
         }
 
+        // Mono can't wait for a process it did not start: poll until it is gone.
+        static void WaitForEnd()
+        {
+            for (int i = 0; i < 100 && Running() != null; i++) Thread.Sleep(100);
+        }
+
         public void Startup()
         {
             if (Running() != null) return;
             string exe = new Uri(typeof(BTVServiceManager).Assembly.CodeBase).LocalPath;
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false };
             psi.EnvironmentVariables["BTV_DATA"] = Store.Dir;
+            Store.Delete("service.ready");
             Process.Start(psi);
             for (int i = 0; i < 100 && !File.Exists(Store.PathOf("service.ready")); i++) Thread.Sleep(100);
         }
@@ -49,7 +56,7 @@ namespace RalnoVia.BeyondTV
             Process p = Running();
             if (p == null) return;
             Process.Start("kill", p.Id.ToString()).WaitForExit();
-            p.WaitForExit(10000);
+            WaitForEnd();
         }
 
         public void Terminate()
@@ -57,7 +64,7 @@ namespace RalnoVia.BeyondTV
             Process p = Running();
             if (p == null) return;
             p.Kill();
-            p.WaitForExit(10000);
+            WaitForEnd();
         }
     }
 }

@@ -25,7 +25,6 @@ namespace RalnoVia.BeyondTV
 
         public static void Main(string[] args)
         {
-            Store.Delete("service.ready");
             Serve(8131, typeof(Library.LibraryManagerSingleton), "LibraryManagerRemote.soap");
             Serve(8132, typeof(Library.ExpirationManagerSingleton), "ExpirationManagerSingleton.soap");
             Serve(8134, typeof(BTVGuideUpdateManagerSingleton), "BTVGuideUpdateManagerRemote.soap");

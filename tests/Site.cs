@@ -30,7 +30,7 @@ namespace BeyondTV.Tests
             for (int i = 0; ; i++)
             {
                 try { new Browser(this).Get("/Login.aspx"); return; }
-                catch (WebException) when (i < 120) { System.Threading.Thread.Sleep(500); }
+                catch (Exception) when (i < 120) { System.Threading.Thread.Sleep(500); }
             }
         }
 
@@ -102,13 +102,15 @@ namespace BeyondTV.Tests
             return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
 
+        static bool Disabled(string tag) { return Regex.IsMatch(tag, "\\sdisabled", RegexOptions.IgnoreCase); }
+
         static Dictionary<string, string> FormValues(string html)
         {
             var values = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(html, "<input[^>]*>", RegexOptions.IgnoreCase))
             {
                 string tag = m.Value, name = Attr(tag, "name"), type = (Attr(tag, "type") ?? "text").ToLower();
-                if (name == null || type == "submit" || type == "image" || type == "button") continue;
+                if (name == null || type == "submit" || type == "image" || type == "button" || Disabled(tag)) continue;
                 if ((type == "checkbox" || type == "radio") && !Regex.IsMatch(tag, "\\schecked", RegexOptions.IgnoreCase)) continue;
                 values[name] = Attr(tag, "value") ?? (type == "checkbox" ? "on" : "");
             }
@@ -116,7 +118,7 @@ namespace BeyondTV.Tests
             {
                 string name = Attr(m.Groups[1].Value, "name");
                 var options = Regex.Matches(m.Groups[2].Value, "<option([^>]*)>", RegexOptions.IgnoreCase);
-                if (name == null || options.Count == 0) continue;
+                if (name == null || options.Count == 0 || Disabled(m.Groups[1].Value)) continue;
                 string value = null;
                 foreach (Match o in options) if (Regex.IsMatch(o.Value, "selected", RegexOptions.IgnoreCase)) value = Attr(o.Value, "value");
                 values[name] = value ?? Attr(options[0].Value, "value");
