@@ -53,10 +53,11 @@ namespace PVSConfigServiceLib
 
         static string Key(string name) { return Path.Combine("config", name); }
 
-        // A property nothing has set reads as its shipped default (stubs/defaults/settings.txt), else "".
+        // A property nothing has set reads as its shipped default (stubs/defaults/settings.txt, or the
+        // file stubs/defaults/<name> for a list such as Devices or Profiles), else "".
         public void GetProperty(string name, ref string value)
         {
-            value = Store.Read(Key(name));
+            value = Store.Read(Key(name)) ?? Store.Default(name);
             if (value != null) return;
             value = "";
             string defaults = Store.Default("settings.txt") ?? "";

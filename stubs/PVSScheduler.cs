@@ -185,7 +185,12 @@ namespace PVSSchedulerServiceLib
 
         public void GetActiveRecordings(ref string xml) { xml = Read("active.xml"); }
 
-        public void SetSources(string xml) { Store.Write("sources.xml", xml); }
+        // The dispatcher takes the new sources: the changes are applied.
+        public void SetSources(string xml)
+        {
+            Store.Write("sources.xml", xml);
+            new PVSConfigServiceLib.PVSConfigSingletonClass().SetProperty("ApplySourceChangesNeeded", bool.FalseString);
+        }
 
         public void GetSessions(ref string xml) { xml = Read("sessions.xml"); }
 
