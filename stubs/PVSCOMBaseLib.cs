@@ -264,13 +264,13 @@ namespace PVSCOMBaseLib
     // Windows shell shortcuts (.lnk). Here a shortcut is a small text file holding its target.
     public interface ISSShortcutCreator
     {
-        void CreateShortcut(string shortcut, string target, string arguments, string workingDir, string description);
+        void CreateShortcut(string target, string shortcut, string arguments, string workingDir, string description);
         void GetShortcutTarget(string shortcut, out string target);
     }
 
     public class SSShortcutCreatorClass : ISSShortcutCreator
     {
-        public void CreateShortcut(string shortcut, string target, string arguments, string workingDir, string description)
+        public void CreateShortcut(string target, string shortcut, string arguments, string workingDir, string description)
         {
             System.IO.File.WriteAllText(shortcut, target);
         }

@@ -53,10 +53,11 @@ namespace PVSConfigServiceLib
 
         static string Key(string name) { return Path.Combine("config", name); }
 
-        // A property nothing has set reads as its shipped default (stubs/defaults/settings.txt), else "".
+        // A property nothing has set reads as its shipped default (stubs/defaults/settings.txt or a
+        // shipped file stubs/defaults/<name>), else "".
         public void GetProperty(string name, ref string value)
         {
-            value = Store.Read(Key(name));
+            value = Store.Read(Key(name)) ?? Store.Default(name);
             if (value != null) return;
             value = "";
             string defaults = Store.Default("settings.txt") ?? "";
@@ -66,7 +67,7 @@ namespace PVSConfigServiceLib
 
         public void SetProperty(string name, string value) { Store.Write(Key(name), value); }
 
-        public void SetPropertyFromBOOL(string name, int value) { SetProperty(name, value != 0 ? "TRUE" : "FALSE"); }
+        public void SetPropertyFromBOOL(string name, int value) { SetProperty(name, value != 0 ? "1" : "0"); }
 
         public void GetPropertyBagCollection(string name, ref string xml) { GetProperty(name, ref xml); }
 
