@@ -67,7 +67,7 @@ namespace PVSConfigServiceLib
 
         public void SetProperty(string name, string value) { Store.Write(Key(name), value); }
 
-        public void SetPropertyFromBOOL(string name, int value) { SetProperty(name, value != 0 ? "TRUE" : "FALSE"); }
+        public void SetPropertyFromBOOL(string name, int value) { SetProperty(name, value != 0 ? "1" : "0"); }
 
         public void GetPropertyBagCollection(string name, ref string xml) { GetProperty(name, ref xml); }
 
