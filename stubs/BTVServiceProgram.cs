@@ -18,14 +18,12 @@ namespace RalnoVia.BeyondTV
             Hashtable props = new Hashtable();
             props["port"] = port;
             props["name"] = "http" + port;
-            props["bindTo"] = "127.0.0.1";
             ChannelServices.RegisterChannel(new HttpChannel(props, null, null), false);
             RemotingConfiguration.RegisterWellKnownServiceType(type, uri, WellKnownObjectMode.Singleton);
         }
 
         public static void Main(string[] args)
         {
-            Store.Delete("service.ready");
             Serve(8131, typeof(Library.LibraryManagerSingleton), "LibraryManagerRemote.soap");
             Serve(8132, typeof(Library.ExpirationManagerSingleton), "ExpirationManagerSingleton.soap");
             Serve(8134, typeof(BTVGuideUpdateManagerSingleton), "BTVGuideUpdateManagerRemote.soap");

@@ -311,7 +311,12 @@ namespace PVSSchedulerServiceLib
 
         public void GetActiveRecordings(ref string xml) { lock (Sync) xml = Xml(Dispatch()); }
 
-        public void SetSources(string xml) { Store.Write(Path.Combine("scheduler", "sources.xml"), xml); }
+        // The dispatcher takes the new sources: the changes are applied.
+        public void SetSources(string xml)
+        {
+            Store.Write("sources.xml", xml);
+            new PVSConfigServiceLib.PVSConfigSingletonClass().SetProperty("ApplySourceChangesNeeded", bool.FalseString);
+        }
 
         // Live TV sessions: SessionGuid, UniqueChannelID and LastKeepAlive (UTC ticks). A session not
         // kept alive for SessionLife is over.
