@@ -30,7 +30,7 @@ namespace BeyondTV.Tests
             for (int i = 0; ; i++)
             {
                 try { new Browser(this).Get("/Login.aspx"); return; }
-                catch (WebException) when (i < 120) { System.Threading.Thread.Sleep(500); }
+                catch (Exception) when (i < 120) { System.Threading.Thread.Sleep(500); }
             }
         }
 

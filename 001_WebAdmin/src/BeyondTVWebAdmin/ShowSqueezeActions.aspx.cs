@@ -83,7 +83,7 @@ string errorOut = "";
 							
 taskList.GetCurrentFileAndTask(out path, out title);
 taskList.GetState(out state);
-GetStartedString(taskList, out statusOut);
+GetCreatedString(taskList, out statusOut);
 
 string status;
 switch (state)
