@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Web;
+using BTVTaskLib;
+using BTVTaskListProcessorLib;
 using BTVTaskListProcessorServiceLib;
 using Xunit;
 
@@ -10,37 +14,57 @@ namespace BeyondTV.Tests
     public class ShowSqueezePagesTests
     {
         readonly Site _site;
+        readonly SSTaskListProcessorSingletonClass _tasks = new SSTaskListProcessorSingletonClass();
+
         public ShowSqueezePagesTests(Site site)
         {
             _site = site;
             Environment.SetEnvironmentVariable("BTV_DATA", site.DataDir);
         }
 
+        // The task lists in the queue, last submitted last.
+        List<SSTaskListClass> Queued()
+        {
+            var lists = new List<SSTaskListClass>();
+            uint count = 0;
+            _tasks.GetCount(ref count);
+            for (uint i = 0; i < count; i++)
+            {
+                string xml = null;
+                _tasks.ItemByIndex(i, ref xml);
+                var list = new SSTaskListClass();
+                list.put_XML(xml);
+                lists.Add(list);
+            }
+            return lists;
+        }
+
+        static string File(SSTaskListClass list) { string file, task; list.GetCurrentFileAndTask(out file, out task); return file; }
+        static SSTASK_STATE State(SSTaskListClass list) { SSTASK_STATE state; list.GetState(out state); return state; }
+
         // Queues a ShowSqueeze task for file straight at the task list; returns its id.
-        static Guid Queue(string file)
+        Guid Queue(string file)
         {
             var props = new PVSCOMBaseLib.SSPropsClass();
             props.SetProperty("FullName", file);
-            string xml, task = null;
+            string xml;
             props.Serialize(out xml);
-            var tasks = new SSTaskListProcessorSingletonClass();
-            tasks.SubmitRecompress(xml);
-            uint count = 0;
-            tasks.GetCount(ref count);
-            tasks.ItemByIndex(count - 1, ref task);
-            return TaskList(task).Item2;
+            _tasks.SubmitRecompress(xml);
+            Guid id;
+            Queued().FindLast(l => File(l) == file).GetGUID(out id);
+            return id;
         }
 
-        static Tuple<BTVTaskLib.SSTASK_STATE, Guid> TaskList(string xml)
+        // A show file in a new library folder.
+        static string Show(string name)
         {
-            var list = new BTVTaskListProcessorLib.SSTaskListClass();
-            list.put_XML(xml);
-            BTVTaskLib.SSTASK_STATE state;
-            Guid id;
-            list.GetState(out state);
-            list.GetGUID(out id);
-            return Tuple.Create(state, id);
+            string dir = Run.TempDir(), file = Path.Combine(dir, name);
+            System.IO.File.WriteAllText(file, name);
+            new RalnoVia.BeyondTV.Library.LibraryManagerSingleton().AddFolder(dir, false, true, "", false);
+            return file;
         }
+
+        static Dictionary<string, string> Click(string button, string value) { return new Dictionary<string, string> { { button, value } }; }
 
         [Fact]
         public void TheQueueNeedsTheShowSqueezeUpgrade()
@@ -53,6 +77,17 @@ namespace BeyondTV.Tests
         }
 
         [Fact]
+        public void QueueAShowSqueezeWithTheDefaults()
+        {
+            string show = Show("Nova - Squeeze.mpg");
+            var b = new Browser(_site).SignIn();
+            Assert.Contains(">Nova<", b.Get("/ShowSqueezeGen.aspx?show=" + HttpUtility.UrlEncode(show)));
+            Assert.Contains("The Show Squeeze Job has been added successfully.", b.Post(Click("SubmitButton", "Squeeze")));
+            var list = Queued().FindLast(l => File(l) == show);
+            Assert.Equal(SSTASK_STATE.SSTASK_WAITING, State(list));
+        }
+
+        [Fact]
         public void ViewATaskStartItAndDeleteIt()
         {
             Guid id = Queue("/recordings/actions.mpg");
@@ -60,17 +95,15 @@ namespace BeyondTV.Tests
             string html = b.Get("/ShowSqueezeActions.aspx?id=" + id);
             Assert.Contains("/recordings/actions.mpg", html);
             Assert.Contains(">WAITING<", html);
-            Assert.Contains("Created at:", html);
 
-            html = b.Post(new Dictionary<string, string> { { "StartButton", "Start" } });
+            html = b.Post(Click("StartButton", "Start"));
             Assert.Contains("The job has been started.", html);
             Assert.Contains(">RUNNING<", html);
-            string xml = null;
-            new SSTaskListProcessorSingletonClass().ItemByID(id, ref xml);
-            Assert.Equal(BTVTaskLib.SSTASK_STATE.SSTASK_RUNNING, TaskList(xml).Item1);
+            Assert.Contains("<li>Created at:", html);
+            Assert.Equal(SSTASK_STATE.SSTASK_RUNNING, State(Queued().Find(l => File(l) == "/recordings/actions.mpg")));
 
-            b.Post(new Dictionary<string, string> { { "DeleteButton", "Delete" } });
-            Assert.Throws<ArgumentException>(() => new SSTaskListProcessorSingletonClass().ItemByID(id, ref xml));
+            b.Post(Click("DeleteButton", "Delete"));
+            Assert.Null(Queued().Find(l => File(l) == "/recordings/actions.mpg"));
         }
 
         [Fact]
@@ -79,9 +112,8 @@ namespace BeyondTV.Tests
             Guid id = Queue("/recordings/stale.mpg");
             var b = new Browser(_site).SignIn();
             b.Get("/ShowSqueezeActions.aspx?id=" + id);
-            new SSTaskListProcessorSingletonClass().Remove(id);
-            string html = b.Post(new Dictionary<string, string> { { "StartButton", "Start" } });
-            Assert.Contains("The job could not be started.", html);
+            _tasks.Remove(id);
+            Assert.Contains("The job could not be started.", b.Post(Click("StartButton", "Start")));
         }
 
         [Fact]
@@ -93,11 +125,10 @@ namespace BeyondTV.Tests
             string html = b.Post(new Dictionary<string, string> { { "StartTimeBox", "60" }, { "EndTimeBox", "360" }, { "SubmitButton", "Save" } });
             Assert.Contains("The settings have been successfully saved.", html);
 
-            var tasks = new SSTaskListProcessorSingletonClass();
             int enabled = 0;
             string start = null, end = null;
-            tasks.GetEnableTimeConstraint(ref enabled);
-            tasks.GetTimeConstraint(ref start, ref end);
+            _tasks.GetEnableTimeConstraint(ref enabled);
+            _tasks.GetTimeConstraint(ref start, ref end);
             Assert.Equal(1, enabled);
             Assert.Equal("1:00 AM", RalnoVia.BeyondTV.WebAdmin.WebAdminHelper.SSTimePropsToString(start));
             Assert.Equal("6:00 AM", RalnoVia.BeyondTV.WebAdmin.WebAdminHelper.SSTimePropsToString(end));
@@ -109,6 +140,16 @@ namespace BeyondTV.Tests
             var b = new Browser(_site).SignIn();
             b.Get("/SetupShowSqueeze.aspx");
             Assert.EndsWith("/Default.aspx", b.Url);
+        }
+
+        [Fact]
+        public void SmartChaptersNeedTheUpgrade()
+        {
+            string show = Show("Nova - Chapters.mpg");
+            var b = new Browser(_site).SignIn();
+            Assert.Contains(">Nova<", b.Get("/SmartChapterGen.aspx?show=" + HttpUtility.UrlEncode(show)));
+            Assert.Contains("The Smart Chapter Job was not added successfully.", b.Post(Click("SubmitButton", "Create")));
+            Assert.Null(Queued().Find(l => File(l) == show));
         }
     }
 }
