@@ -18,7 +18,6 @@ namespace RalnoVia.BeyondTV
             Hashtable props = new Hashtable();
             props["port"] = port;
             props["name"] = "http" + port;
-            props["bindTo"] = "127.0.0.1";
             ChannelServices.RegisterChannel(new HttpChannel(props, null, null), false);
             RemotingConfiguration.RegisterWellKnownServiceType(type, uri, WellKnownObjectMode.Singleton);
         }

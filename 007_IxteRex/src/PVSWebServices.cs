@@ -1,0 +1,43 @@
+namespace DalmeRen.net.ralnovia.wsdl.PVSWebServices {
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    [System.Web.Services.WebServiceBindingAttribute(Name="PVSWebServicesSoap", Namespace="http://www.ralnovia.net")]
+    public class PVSWebServices : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        public PVSWebServices() {
+            this.Url = "http://beta.ralnovia.net/wsdl/PVSWebServices.asmx";
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/PVSProgRecs_Get_3_5", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public System.Xml.XmlElement PVSProgRecs_Get_3_5(string appID, string cdKey, string startTime, string endTime, int lineupID) {
+            object[] results = this.Invoke("PVSProgRecs_Get_3_5", new object[] {
+                        appID,
+                        cdKey,
+                        startTime,
+                        endTime,
+                        lineupID});
+            return ((System.Xml.XmlElement)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/PVSSchedRecs_Get_3_5", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public System.Xml.XmlElement PVSSchedRecs_Get_3_5(string appID, string cdKey, string startTime, string endTime, int lineupID) {
+            object[] results = this.Invoke("PVSSchedRecs_Get_3_5", new object[] {
+                        appID,
+                        cdKey,
+                        startTime,
+                        endTime,
+                        lineupID});
+            return ((System.Xml.XmlElement)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/GetServerTimeUTC", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public long GetServerTimeUTC(string appID, string cdKey) {
+            object[] results = this.Invoke("GetServerTimeUTC", new object[] {
+                        appID,
+                        cdKey});
+            return ((long)(results[0]));
+        }
+    }
+}
