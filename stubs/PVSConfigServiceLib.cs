@@ -83,16 +83,30 @@ namespace PVSConfigServiceLib
 
         public void SetUserLineups(string xml) { SetProperty("UserLineups", xml); }
 
-        // The lineup the guide is shown for: the first of the user's lineups.
+        // The lineup the guide is shown for: the channels of all the user's lineups together.
         public void GetUnifiedLineup(ref string xml)
         {
             string all = null;
             GetUserLineups(ref all);
             PVSCOMBaseLib.PVSLineupCollection2 lineups = new PVSCOMBaseLib.PVSLineupCollection2Class();
             lineups.Deserialize(all);
-            PVSCOMBaseLib.PVSChannelCollection2 first = null;
-            lineups.ItemByIndex(0, ref first);
-            first.Serialize(ref xml);
+            PVSCOMBaseLib.PVSChannelCollection2 unified = new PVSCOMBaseLib.PVSChannelCollection2Class();
+            uint count;
+            lineups.GetCount(out count);
+            for (uint i = 0; i < count; i++)
+            {
+                PVSCOMBaseLib.PVSChannelCollection2 lineup = null;
+                uint channels = 0;
+                lineups.ItemByIndex(i, ref lineup);
+                lineup.GetCount(ref channels);
+                for (uint j = 0; j < channels; j++)
+                {
+                    PVSCOMBaseLib.SSProps channel = null;
+                    lineup.ItemByIndex(j, ref channel);
+                    unified.Insert(channel);
+                }
+            }
+            unified.Serialize(ref xml);
         }
 
         // The error log: one message a line; GetNextMessage walks it and throws past its end.
