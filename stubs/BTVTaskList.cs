@@ -46,14 +46,9 @@ namespace BTVTaskListProcessorServiceLib
     {
         const string Tasks = "tasklists.xml", Window = "tasklist-window.xml";
 
-        static SSPropsCollection Load()
-        {
-            SSPropsCollection c = new SSPropsCollectionClass();
-            c.Deserialize(Store.Read(Tasks));
-            return c;
-        }
+        static SSPropsCollection Load() { return SSPropsCollection.Load(Tasks); }
 
-        static void Save(SSPropsCollection c) { string xml; c.Serialize(out xml); Store.Write(Tasks, xml); }
+        static void Save(SSPropsCollection c) { c.Save(Tasks); }
 
         static string Now() { return DateTime.Now.ToFileTime().ToString(); }
 
@@ -82,16 +77,9 @@ namespace BTVTaskListProcessorServiceLib
 
         public void IsTranscoding(ref int transcoding)
         {
-            uint count;
-            SSPropsCollection c = Load();
-            c.GetCount(out count);
             transcoding = 0;
-            for (uint i = 0; i < count; i++)
-            {
-                SSProps p;
-                c.ItemByIndex(i, out p);
+            foreach (SSProps p in Load().items)
                 if (p.Has("State", ((int)BTVTaskLib.SSTASK_STATE.SSTASK_RUNNING).ToString())) transcoding++;
-            }
         }
 
         static SSProps LoadWindow()

@@ -110,6 +110,16 @@ namespace PVSCOMBaseLib
         }
 
         public void Insert(SSProps item) { items.Add(item); }
+
+        // The collection the service keeps in the data folder under name (empty while there is none).
+        internal static SSPropsCollection Load(string name)
+        {
+            SSPropsCollection c = new SSPropsCollectionClass();
+            c.Deserialize(RalnoVia.BeyondTV.Store.Read(name));
+            return c;
+        }
+
+        internal void Save(string name) { string xml; Serialize(out xml); RalnoVia.BeyondTV.Store.Write(name, xml); }
     }
 
     public class SSPropsCollectionClass : SSPropsCollection { }

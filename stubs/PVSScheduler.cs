@@ -145,16 +145,7 @@ namespace PVSSchedulerServiceLib
         static readonly TimeSpan Ahead = TimeSpan.FromDays(7), SessionLife = TimeSpan.FromMinutes(2);
         static readonly object Sync = new object();
 
-        static SSPropsCollection Load(string name)
-        {
-            SSPropsCollection c = new SSPropsCollectionClass();
-            c.Deserialize(Store.Read(name));
-            return c;
-        }
-
         static string Xml(SSPropsCollection c) { string xml; c.Serialize(out xml); return xml; }
-
-        static void Save(string name, SSPropsCollection c) { Store.Write(name, Xml(c)); }
 
         static string Get(SSProps p, string name) { return (string)p.values[name] ?? ""; }
 
@@ -201,9 +192,9 @@ namespace PVSSchedulerServiceLib
         // The recordings of all stored jobs overlapping [from, to) and not blocked, by start time.
         static List<SSProps> Scheduled(DateTime from, DateTime to)
         {
-            SSPropsCollection blocked = Load(BlockedFile);
+            SSPropsCollection blocked = SSPropsCollection.Load(BlockedFile);
             List<SSProps> all = new List<SSProps>();
-            foreach (SSProps job in Load(JobsFile).items)
+            foreach (SSProps job in SSPropsCollection.Load(JobsFile).items)
                 foreach (SSProps rec in Recordings(job, from, to))
                     if (Find(blocked, "GUID", Get(rec, "GUID")) == null) all.Add(rec);
             all.Sort(delegate(SSProps a, SSProps b) { return Start(a).CompareTo(Start(b)); });
@@ -216,7 +207,7 @@ namespace PVSSchedulerServiceLib
             DateTime now = DateTime.Now;
             SSPropsCollection active = new SSPropsCollectionClass();
             foreach (SSProps rec in Scheduled(now, now.AddTicks(1))) active.Insert(rec);
-            Save(ActiveFile, active);
+            active.Save(ActiveFile);
             return active;
         }
 
@@ -228,16 +219,16 @@ namespace PVSSchedulerServiceLib
             return job;
         }
 
-        public void GetJobs(ref string xml) { lock (Sync) xml = Xml(Load(JobsFile)); }
+        public void GetJobs(ref string xml) { lock (Sync) xml = Xml(SSPropsCollection.Load(JobsFile)); }
 
         public void AddRecordingJob(string jobXml, int notify)
         {
             SSProps job = ReadJob(jobXml);
             lock (Sync)
             {
-                SSPropsCollection jobs = Load(JobsFile);
+                SSPropsCollection jobs = SSPropsCollection.Load(JobsFile);
                 jobs.Insert(job);
-                Save(JobsFile, jobs);
+                jobs.Save(JobsFile);
             }
         }
 
@@ -246,11 +237,11 @@ namespace PVSSchedulerServiceLib
             SSProps job = ReadJob(jobXml);
             lock (Sync)
             {
-                SSPropsCollection jobs = Load(JobsFile);
+                SSPropsCollection jobs = SSPropsCollection.Load(JobsFile);
                 int i = jobs.items.IndexOf(Find(jobs, "GUID", id.ToString()));
                 if (i < 0) throw new ArgumentException("No job " + id);
                 jobs.items[i] = job;
-                Save(JobsFile, jobs);
+                jobs.Save(JobsFile);
             }
         }
 
@@ -258,9 +249,9 @@ namespace PVSSchedulerServiceLib
         {
             lock (Sync)
             {
-                SSPropsCollection jobs = Load(JobsFile);
+                SSPropsCollection jobs = SSPropsCollection.Load(JobsFile);
                 jobs.DeleteByProperty("GUID", id.ToString());
-                Save(JobsFile, jobs);
+                jobs.Save(JobsFile);
             }
         }
 
@@ -282,9 +273,9 @@ namespace PVSSchedulerServiceLib
             add.Deserialize(xml);
             lock (Sync)
             {
-                SSPropsCollection blocked = Load(BlockedFile);
+                SSPropsCollection blocked = SSPropsCollection.Load(BlockedFile);
                 foreach (SSProps rec in add.items) if (Find(blocked, "GUID", Get(rec, "GUID")) == null) blocked.Insert(rec);
-                Save(BlockedFile, blocked);
+                blocked.Save(BlockedFile);
                 Dispatch();
             }
         }
@@ -322,7 +313,7 @@ namespace PVSSchedulerServiceLib
         // kept alive for SessionLife is over.
         static SSPropsCollection Sessions()
         {
-            SSPropsCollection sessions = Load(SessionsFile);
+            SSPropsCollection sessions = SSPropsCollection.Load(SessionsFile);
             long oldest = (DateTime.UtcNow - SessionLife).Ticks;
             for (int i = sessions.items.Count - 1; i >= 0; i--)
                 if (long.Parse(Get((SSProps)sessions.items[i], "LastKeepAlive")) < oldest) sessions.items.RemoveAt(i);
@@ -343,7 +334,7 @@ namespace PVSSchedulerServiceLib
             lock (Sync)
             {
                 SSPropsCollection sessions = Sessions();
-                Save(SessionsFile, sessions);
+                sessions.Save(SessionsFile);
                 xml = Xml(sessions);
             }
         }
@@ -367,7 +358,7 @@ namespace PVSSchedulerServiceLib
                 s.SetProperty("UniqueChannelID", channel);
                 Touch(s);
                 sessions.Insert(s);
-                Save(SessionsFile, sessions);
+                sessions.Save(SessionsFile);
             }
         }
 
@@ -385,7 +376,7 @@ namespace PVSSchedulerServiceLib
                 SSProps s = Session(sessions, session);
                 s.SetProperty("UniqueChannelID", channel);
                 Touch(s);
-                Save(SessionsFile, sessions);
+                sessions.Save(SessionsFile);
             }
         }
 
@@ -397,7 +388,7 @@ namespace PVSSchedulerServiceLib
             {
                 SSPropsCollection sessions = Sessions();
                 Touch(Session(sessions, session));
-                Save(SessionsFile, sessions);
+                sessions.Save(SessionsFile);
             }
         }
 
