@@ -17,29 +17,16 @@ namespace BeyondTV.Tests
 {
     // The listings service stand-in started the README way, on the port the shipped BaseURL and
     // TrialBaseURL settings name, with its own data folder.
-    public class ListingsServer : IDisposable
+    public class ListingsServer : StartedServer
     {
-        public readonly string DataDir = Run.TempDir();
-        readonly Process _start;
+        public readonly string DataDir;
 
-        public ListingsServer()
-        {
-            var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(Run.Repo, "stubs/listings/start") + "\"")
-            { UseShellExecute = false, RedirectStandardOutput = true };
-            psi.EnvironmentVariables["LISTINGS_DATA"] = DataDir;
-            _start = Process.Start(psi);
-            _start.StandardOutput.ReadLine();
-            for (int i = 0; ; i++)
-            {
-                try { new WebClient().DownloadString("http://127.0.0.1:8135/IxteRex.asmx"); return; }
-                catch (WebException) when (i < 120) { Thread.Sleep(500); }
-            }
-        }
+        public ListingsServer() : this(Run.TempDir()) { }
 
-        public void Dispose()
+        ListingsServer(string dataDir)
+            : base("stubs/listings/start", () => new WebClient().DownloadString("http://127.0.0.1:8135/IxteRex.asmx"), "LISTINGS_DATA", dataDir)
         {
-            Process.Start("kill", _start.Id.ToString()).WaitForExit();
-            _start.WaitForExit(20000);
+            DataDir = dataDir;
         }
     }
 
@@ -209,27 +196,11 @@ namespace BeyondTV.Tests
         // Clicks a link button of a page, signed in, and answers where the page sends the browser.
         string RedirectOfClick(string page, string linkButton)
         {
-            var cookies = new CookieContainer();
-            Func<string, string, HttpWebResponse> send = (path, body) =>
-            {
-                var req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + _site.Port + path);
-                req.CookieContainer = cookies;
-                req.AllowAutoRedirect = body == null;
-                if (body != null)
-                {
-                    req.Method = "POST";
-                    req.ContentType = "application/x-www-form-urlencoded";
-                    using (var w = new StreamWriter(req.GetRequestStream())) w.Write(body);
-                }
-                return (HttpWebResponse)req.GetResponse();
-            };
-            send("/Login.aspx", null).Close();
-            string html;
-            using (var r = new StreamReader(send(page, null).GetResponseStream())) html = r.ReadToEnd();
-            string form = "__EVENTTARGET=" + linkButton;
-            foreach (Match m in Regex.Matches(html, "<input type=\"hidden\" name=\"(__VIEWSTATE|__EVENTVALIDATION)\" id=\"\\w+\" value=\"([^\"]*)\""))
-                form += "&" + m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value));
-            using (var resp = send(page, form)) return resp.Headers["Location"];
+            var b = new Browser(_site).SignIn();
+            b.Get(page);
+            b.FollowRedirects = false;
+            b.Post(new Dictionary<string, string>(), linkButton);
+            return b.Location;
         }
     }
 }

@@ -12,24 +12,22 @@ using Xunit;
 
 namespace BeyondTV.Tests
 {
-    // The site started the README way (001_WebAdmin/start) on its own port and data folder.
-    public class Site : IDisposable
+    // A server started the README way, by its start script with the given environment, until it
+    // answers the probe; stopped (SIGTERM to the script) at the end.
+    public abstract class StartedServer : IDisposable
     {
-        public readonly int Port = 18080;
-        public readonly string DataDir = Run.TempDir();
         readonly Process _start;
 
-        public Site()
+        protected StartedServer(string script, Action probe, params string[] environment)
         {
-            var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(Run.Repo, "001_WebAdmin/start") + "\"")
+            var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(Run.Repo, script) + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true };
-            psi.EnvironmentVariables["PORT"] = Port.ToString();
-            psi.EnvironmentVariables["BTV_DATA"] = DataDir;
+            for (int i = 0; i < environment.Length; i += 2) psi.EnvironmentVariables[environment[i]] = environment[i + 1];
             _start = Process.Start(psi);
             _start.StandardOutput.ReadLine();
             for (int i = 0; ; i++)
             {
-                try { new Browser(this).Get("/Login.aspx"); return; }
+                try { probe(); return; }
                 catch (Exception) when (i < 120) { System.Threading.Thread.Sleep(500); }
             }
         }
@@ -41,6 +39,20 @@ namespace BeyondTV.Tests
         }
     }
 
+    // The site started the README way (001_WebAdmin/start) on its own port and data folder.
+    public class Site : StartedServer
+    {
+        public const int Port = 18080;
+        public readonly string DataDir;
+
+        public Site() : this(Run.TempDir()) { }
+
+        Site(string dataDir) : base("001_WebAdmin/start", () => new Browser(Port).Get("/Login.aspx"), "PORT", Port.ToString(), "BTV_DATA", dataDir)
+        {
+            DataDir = dataDir;
+        }
+    }
+
     [CollectionDefinition("site")]
     public class SiteCollection : ICollectionFixture<Site> { }
 
@@ -48,11 +60,16 @@ namespace BeyondTV.Tests
     // back with its current field values (view state included), the given fields changed.
     public class Browser
     {
-        readonly Site _site;
+        readonly int _port;
         readonly CookieContainer _cookies = new CookieContainer();
         public string Html, Url;
+        // Off: a redirect is not followed, and its target is in Location.
+        public bool FollowRedirects = true;
+        public string Location;
 
-        public Browser(Site site) { _site = site; }
+        public Browser(Site site) : this(Site.Port) { }
+
+        public Browser(int port) { _port = port; }
 
         public string Get(string path) { return Send(path, null); }
 
@@ -73,9 +90,10 @@ namespace BeyondTV.Tests
 
         string Send(string path, string body)
         {
-            var req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + _site.Port + path);
+            var req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + _port + path);
             req.CookieContainer = _cookies;
             req.Timeout = 60000;
+            req.AllowAutoRedirect = FollowRedirects;
             if (body != null)
             {
                 req.Method = "POST";
@@ -90,6 +108,7 @@ namespace BeyondTV.Tests
             using (var r = new StreamReader(resp.GetResponseStream()))
             {
                 Url = resp.ResponseUri.ToString();
+                Location = resp.Headers["Location"];
                 Html = r.ReadToEnd();
                 if ((int)resp.StatusCode >= 500) throw new Exception(path + ": " + resp.StatusCode + "\n" + Html);
                 return Html;
