@@ -51,6 +51,8 @@ namespace PVSConfigServiceLib
             Features["AllowedSchedulingFrequencies"] = "All";
         }
 
+        static readonly string[] DefaultSettings = (Store.Default("settings.txt") ?? "").Split('\n');
+
         static string Key(string name) { return Path.Combine("config", name); }
 
         // A property nothing has set reads as its shipped default (stubs/defaults/settings.txt, or the
@@ -60,8 +62,7 @@ namespace PVSConfigServiceLib
             value = Store.Read(Key(name)) ?? Store.Default(name);
             if (value != null) return;
             value = "";
-            string defaults = Store.Default("settings.txt") ?? "";
-            foreach (string line in defaults.Split('\n'))
+            foreach (string line in DefaultSettings)
                 if (line.StartsWith(name + "=")) value = line.Substring(name.Length + 1).TrimEnd('\r');
         }
 
@@ -91,21 +92,8 @@ namespace PVSConfigServiceLib
             PVSCOMBaseLib.PVSLineupCollection2 lineups = new PVSCOMBaseLib.PVSLineupCollection2Class();
             lineups.Deserialize(all);
             PVSCOMBaseLib.PVSChannelCollection2 unified = new PVSCOMBaseLib.PVSChannelCollection2Class();
-            uint count;
-            lineups.GetCount(out count);
-            for (uint i = 0; i < count; i++)
-            {
-                PVSCOMBaseLib.PVSChannelCollection2 lineup = null;
-                uint channels = 0;
-                lineups.ItemByIndex(i, ref lineup);
-                lineup.GetCount(ref channels);
-                for (uint j = 0; j < channels; j++)
-                {
-                    PVSCOMBaseLib.SSProps channel = null;
-                    lineup.ItemByIndex(j, ref channel);
-                    unified.Insert(channel);
-                }
-            }
+            foreach (PVSCOMBaseLib.PVSChannelCollection2 lineup in lineups.lineups)
+                foreach (PVSCOMBaseLib.SSProps channel in lineup.channels) unified.Insert(channel);
             unified.Serialize(ref xml);
         }
 
