@@ -28,9 +28,17 @@ namespace RalnoVia.BeyondTV
             try
             {
                 Process p = Process.GetProcessById(int.Parse(pid.Trim()));
-                return p.HasExited ? null : p;
+                return p.HasExited || !IsService(p.Id) ? null : p;
             }
             catch (ArgumentException) { return null; }
+        }
+
+        // The pid file outlives the service, and its pid may since belong to another program: only a
+        // process whose command line names BTVService.exe is the service.
+        static bool IsService(int pid)
+        {
+            try { return File.ReadAllText("/proc/" + pid + "/cmdline").Contains("BTVService.exe"); }
+            catch (IOException) { return false; }
         }
 
         // Mono can't wait for a process it did not start: poll until it is gone.

@@ -1,7 +1,7 @@
 // Plain stand-ins for the BeyondTV service's device layers: the recording engine's card builder
-// (PVSRecordingEngineLib) and DirectShow utilities (PVSDXBaseLib). There are no capture cards or
-// monitors here; the card builder reports a software encoder. The other namespaces only exist for
-// the code's using lines.
+// (PVSRecordingEngineLib) and DirectShow utilities (PVSDXBaseLib). There are no capture cards here;
+// the card builder reports a software encoder, and the monitor has the display modes shipped in
+// stubs/defaults/Monitors. The other namespaces only exist for the code's using lines.
 using System;
 
 namespace PVSRecordingEngineLib
@@ -55,7 +55,7 @@ namespace PVSDXBaseLib
             friendlyName = displayName;
         }
 
-        public void GetMonitorResolutions(out string resolutions) { resolutions = ""; }
+        public void GetMonitorResolutions(out string resolutions) { resolutions = RalnoVia.BeyondTV.Store.Default("Monitors").Trim(); }
     }
 }
 

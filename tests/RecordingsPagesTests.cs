@@ -65,13 +65,20 @@ namespace BeyondTV.Tests
             return Regex.Match(html, "<td>" + title + "</td>[^\n]*?name=\"([^\"]+)\" value=\"" + text + "\"").Groups[1].Value;
         }
 
+        static int VideoSources(string html)
+        {
+            return Count(Regex.Match(html, "<select name=\"VideoSourceBox\".*?</select>", RegexOptions.Singleline).Value, "<option");
+        }
+
         static int Count(string html, string text) { return Regex.Matches(html, Regex.Escape(text)).Count; }
 
         [Fact]
         public void ManualJobIsCreatedAndListed()
         {
             var b = new Browser(_site).SignIn();
-            b.Get("/EditJob.aspx?mode=new");
+            // a postback lists each tuner once, as the first page did
+            int sources = VideoSources(b.Get("/EditJob.aspx?mode=new"));
+            Assert.Equal(sources, VideoSources(b.Post(new Dictionary<string, string>(), "TargetStartMonthBox")));
             string html = b.Post(new Dictionary<string, string> { ["TitleText"] = "Created Show", ["SubmitButton"] = "Save" });
             Assert.EndsWith("/SetupRecordings.aspx", b.Url);
             Assert.Matches("<td>Created Show</td><td>Once</td>", html);
@@ -83,9 +90,15 @@ namespace BeyondTV.Tests
             string guid = AddJob("Edit Me", DateTime.Now.AddDays(2), "Once");
             var b = new Browser(_site).SignIn();
             Assert.Contains("value=\"Edit Me\"", b.Get("/EditJob.aspx?mode=edit&job=" + guid));
-            string html = b.Post(new Dictionary<string, string> { ["TitleText"] = "Edited Show", ["ManualRepeatBox"] = "Daily", ["SubmitButton"] = "Save" });
+            string html = b.Post(new Dictionary<string, string> { ["TitleText"] = "Edited Show", ["DescriptionText"] = "Playoff game", ["ManualRepeatBox"] = "Daily", ["SubmitButton"] = "Save" });
             Assert.Contains("The settings have been successfully saved.", html);
             Assert.Matches("<td>Edited Show</td><td>Daily</td>", b.Get("/SetupRecordings.aspx"));
+            // saved again as the page shows it, the description is still what was typed
+            b.Get("/EditJob.aspx?mode=edit&job=" + guid);
+            b.Post(new Dictionary<string, string> { ["SubmitButton"] = "Save" });
+            string jobs = null;
+            _scheduler.GetJobs(ref jobs);
+            Assert.Contains("<p n=\"Description\">Playoff game</p>", jobs);
         }
 
         [Fact]

@@ -77,13 +77,17 @@ namespace BeyondTV.Tests
         }
 
         [Fact]
-        public void InterfaceKeepsTheStartScreen()
+        public void InterfaceKeepsTheStartScreenAndResolution()
         {
             _config.SetProperty("ScreenSaver", "15");
             var b = new Browser(_site).SignIn();
             Assert.Equal("15", Selected(b.Get("/SetupInterface.aspx"), "ScreenSaverBox"));
-            Assert.Contains("successfully saved", b.Post(Save("StartScreenBox", "5")));
-            Assert.Equal("5", Selected(b.Get("/SetupInterface.aspx"), "StartScreenBox"));
+            Assert.Contains("successfully saved", b.Post(Save("StartScreenBox", "5", "TrueFSResBox", "2")));
+            string html = b.Get("/SetupInterface.aspx");
+            Assert.Equal("5", Selected(html, "StartScreenBox"));
+            // the monitor's modes: "2" is 1280x720
+            Assert.Equal("1280x720", Stored("width") + "x" + Stored("height"));
+            Assert.Equal("2", Selected(html, "TrueFSResBox"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="false" Inherits="RalnoVia.BeyondTV.WebAdmin.EditJob" %>
+<%@ Register TagPrefix="btv" Namespace="RalnoVia.BeyondTV.WebAdmin.Hosting" Assembly="WebAdmin" %>
 <html>
 <body id="_body" runat="server">
 <form id="MainForm" runat="server">
@@ -11,7 +12,7 @@
   <asp:Panel ID="EditJobPanel" runat="server">
   <table id="EditJobTable" runat="server">
     <tr><td>Title</td><td><asp:TextBox ID="TitleText" runat="server" /></td></tr>
-    <tr><td>Description</td><td><asp:TextBox ID="DescriptionText" runat="server" TextMode="MultiLine" /></td></tr>
+    <tr><td>Description</td><td><btv:MultiLineTextBox ID="DescriptionText" runat="server" TextMode="MultiLine" /></td></tr>
     <tr><td>Genre</td><td><asp:ListBox ID="GenreBox" runat="server" Rows="1"><asp:ListItem Value="">None</asp:ListItem><asp:ListItem Value="Movie">Movie</asp:ListItem><asp:ListItem Value="News">News</asp:ListItem><asp:ListItem Value="Sports">Sports</asp:ListItem><asp:ListItem Value="Comedy">Comedy</asp:ListItem><asp:ListItem Value="Drama">Drama</asp:ListItem><asp:ListItem Value="Children">Children</asp:ListItem><asp:ListItem Value="Documentary">Documentary</asp:ListItem></asp:ListBox></td></tr>
     <tr><td>Repeat</td><td><asp:ListBox ID="ManualRepeatBox" runat="server" Rows="1" AutoPostBack="true" /><asp:Label ID="EPGRepeatLabel" runat="server" /></td></tr>
     <tr><td>Quality</td><td><asp:ListBox ID="QualityBox" runat="server" Rows="1" EnableViewState="false" /></td></tr>

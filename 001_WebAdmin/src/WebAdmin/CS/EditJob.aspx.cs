@@ -916,6 +916,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			_deviceCollection.Deserialize(deviceStr);
 			_deviceCollection.GetCount(out count);
 
+			VideoSourceBox.Items.Clear();
 			listItem = new ListItem ("Any Enabled", "");
 			VideoSourceBox.Items.Add (listItem);
 
