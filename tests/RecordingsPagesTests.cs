@@ -11,7 +11,7 @@ namespace BeyondTV.Tests
 {
     // Recording jobs, record now, upcoming recordings, live TV, log and program guide pages, through the running site.
     [Collection("site")]
-    public class RecordingsPagesTests
+    public class RecordingsPagesTests : IDisposable
     {
         readonly Site _site;
         readonly PVSConfigSingletonClass _config = new PVSConfigSingletonClass();
@@ -43,6 +43,9 @@ namespace BeyondTV.Tests
             lineups.Serialize(out xml);
             _config.SetUserLineups(xml);
         }
+
+        // No job is left to start while other areas' tests expect the recorders idle.
+        public void Dispose() { RalnoVia.BeyondTV.Store.Delete(System.IO.Path.Combine("scheduler", "jobs.xml")); }
 
         // Stores a manual job starting at start, 30 minutes long; returns its guid.
         string AddJob(string title, DateTime start, string repeat)
@@ -125,9 +128,6 @@ namespace BeyondTV.Tests
             html = b.Post(new Dictionary<string, string> { ["SubmitAnyway"] = "Record anyway" });
             Assert.EndsWith("/SetupRecordings.aspx", b.Url);
             Assert.Equal(2, Count(html, "<td>Now Show</td>"));
-            string active = null; // stop them again: other areas' tests expect the recorders idle
-            _scheduler.GetActiveRecordings(ref active);
-            _scheduler.AddBlockedRecordings(active);
         }
 
         [Fact]
