@@ -14,6 +14,8 @@ namespace BeyondTV.Tests
                 "Dir=C:\\Program Files\\Personal Video Station\\bin",
                 "Title=Personal Video Station 4 - Personal Video Station",
                 "Other=untouched Personal Video" });
+            // a longer temp file left by an interrupted run leaves none of its lines behind
+            File.WriteAllText(file + ".temp", new string('x', 300) + "\nleft over\n");
 
             Run.Mono("003_EditPathInFile/bin/Debug/net48/EditPathInFile.exe", "\"" + file + "\"");
 

@@ -25,6 +25,10 @@ namespace BeyondTV.Tests
             string html = b.Get("/Login.aspx");
             Assert.EndsWith("/default.aspx", b.Url);
             Assert.Contains("Upgrade Beyond TV to enable ShowSqueeze.", html);
+            // a return address on another site is not followed
+            b.FollowRedirects = false;
+            b.Get("/Login.aspx?ReturnUrl=" + Uri.EscapeDataString("http://www.example.com/"));
+            Assert.EndsWith("/default.aspx", b.Location);
         }
 
         [Fact]
@@ -40,6 +44,10 @@ namespace BeyondTV.Tests
                 Assert.Contains("Authentication failed.", b.Html);
                 b.Post(new Dictionary<string, string> { { "PasswordText", "secret1" }, { "SubmitButton", "Login" } });
                 Assert.Contains("/Settings.aspx", b.Url);
+                b = new Browser(_site) { FollowRedirects = false };
+                b.Get("/Login.aspx?ReturnUrl=" + Uri.EscapeDataString("http://www.example.com/"));
+                b.Post(new Dictionary<string, string> { { "PasswordText", "secret1" }, { "SubmitButton", "Login" } });
+                Assert.EndsWith("/default.aspx", b.Location);
             }
             finally { SetSecurity("FALSE", ""); }
         }

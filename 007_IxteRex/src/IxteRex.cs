@@ -6,7 +6,7 @@ namespace DalmeRen.net.ralnovia.wsdl.IxteRex {
     public class IxteRexServices : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public IxteRexServices() {
-            this.Url = "http://beta.ralnovia.net/wsdl/IxteRex.asmx";
+            this.Url = "https://beta.ralnovia.net/wsdl/IxteRex.asmx";
         }
 
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/AddNewLineup", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

@@ -7,7 +7,7 @@ namespace DalmeRen.net.ralnovia.wsdl.PVSWebServices {
     public class PVSWebServices : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public PVSWebServices() {
-            this.Url = "http://beta.ralnovia.net/wsdl/PVSWebServices.asmx";
+            this.Url = "https://beta.ralnovia.net/wsdl/PVSWebServices.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/PVSProgRecs_Get_3_5", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

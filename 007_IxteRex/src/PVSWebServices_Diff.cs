@@ -7,7 +7,7 @@ namespace DalmeRen.net.ralnovia.wsdl.PVSWebServices_diff {
     public class PVSWebServices_Diff : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public PVSWebServices_Diff() {
-            this.Url = "http://beta.ralnovia.net/wsdl/PVSWebServices_Diff.asmx";
+            this.Url = "https://beta.ralnovia.net/wsdl/PVSWebServices_Diff.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/PVSProgRecs_Get_Diff", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

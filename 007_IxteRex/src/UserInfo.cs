@@ -7,7 +7,7 @@ namespace DalmeRen.net.ralnovia.wsdl.UserInfo {
     public class UserInfo : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public UserInfo() {
-            this.Url = "http://wsdl.ralnovia.net/wsdl/UserInfo.asmx";
+            this.Url = "https://wsdl.ralnovia.net/wsdl/UserInfo.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ralnovia.net/UserSetupInfo", RequestNamespace="http://www.ralnovia.net", ResponseNamespace="http://www.ralnovia.net", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

@@ -133,7 +133,6 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			if (Page.IsValid)
 			{
 				this.SaveSettings();
-				SetSuccessMessage(SUCCESS_MSG);
 			}
 			else
 			{
@@ -216,8 +215,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				config.GetProperty("RemoteRecsAtHighestPriority", ref curValue);
 				this.SetSelectedByValue(this.lbRecPriority, curValue);
 			}
-			catch
+			catch (Exception err)
 			{
+				this.SetFailureMessage(err.Message);
 			}
 		}
 

@@ -50,6 +50,9 @@ namespace RalnoVia.BeyondTV
             catch (Exception xcpt)
             {
                 System.Diagnostics.Trace.Write("Exception " + xcpt.Message + xcpt.StackTrace + "\r\n");
+                System.GC.Collect();
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
                 throw xcpt;
             }
 
@@ -121,6 +124,9 @@ namespace RalnoVia.BeyondTV
             catch (Exception xcpt)
             {
                 System.Diagnostics.Trace.Write("Exception " + xcpt.Message + xcpt.StackTrace + "\r\n");
+                System.GC.Collect();
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
                 throw xcpt;
             }
 

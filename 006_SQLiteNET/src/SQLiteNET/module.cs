@@ -6,7 +6,7 @@ using SQLiteNET;
 // Keeps a GC handle to a managed DataBase object so that unmanaged code can reach it
 internal struct ManagedHandle
 {
-	public int m_Instance;
+	public long m_Instance;
 }
 
 internal unsafe partial class Module
@@ -90,7 +90,7 @@ internal unsafe partial class Module
 	public static ManagedHandle * ManagedHandleInit(ManagedHandle * t) 
 	{ 
 		GCHandle _newInstance = GCHandle.Alloc(null);
-		t->m_Instance = ((IntPtr)_newInstance).ToInt32();
+		t->m_Instance = ((IntPtr)_newInstance).ToInt64();
 		return t;
 	}
 	

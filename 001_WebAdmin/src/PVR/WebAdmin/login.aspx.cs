@@ -93,7 +93,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 Session["User"] = "DefaultUser";
                 FormsAuthentication.SetAuthCookie("DefaultUser", false);
-                if (Request.QueryString["ReturnURL"] == string.Empty || Request.QueryString["ReturnURL"] == null)
+                if (Request.QueryString["ReturnURL"] == string.Empty || Request.QueryString["ReturnURL"] == null || !IsLocalUrl(Server.UrlDecode(Request.QueryString["ReturnUrl"])))
                     Response.Redirect("/default.aspx");
                 Response.Redirect(Server.UrlDecode(Request.QueryString["ReturnUrl"]));
                 return;
@@ -104,6 +104,12 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 return;
             }
             InitLoginObjects();
+        }
+
+        // only a page of this site is returned to after the login
+        private static bool IsLocalUrl(string url)
+        {
+            return url.StartsWith("/") && !url.StartsWith("//") && !url.StartsWith("/\\");
         }
 
         private void SetSuccessMessage(string message)
@@ -134,7 +140,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 FormsAuthentication.SetAuthCookie(UsernameText.Text, false);
 
 
-                if (Request.QueryString["ReturnURL"] == string.Empty || Request.QueryString["ReturnURL"] == null)
+                if (Request.QueryString["ReturnURL"] == string.Empty || Request.QueryString["ReturnURL"] == null || !IsLocalUrl(Server.UrlDecode(Request.QueryString["ReturnUrl"])))
                     Response.Redirect("/default.aspx");
                 Response.Redirect(Server.UrlDecode(Request.QueryString["ReturnUrl"]));
                 return;

@@ -15,7 +15,7 @@ namespace EditPathInFile
 			FileInfo fictemp = new FileInfo(path + ".temp");
 
 			FileStream sourceStream = new FileStream(path, FileMode.OpenOrCreate);
-			FileStream tempStream = new FileStream(path + ".temp", FileMode.OpenOrCreate);
+			FileStream tempStream = new FileStream(path + ".temp", FileMode.Create);
 
 			StreamReader sr = new StreamReader(sourceStream);
 			StreamWriter tw = new StreamWriter(tempStream);

@@ -19,7 +19,7 @@ namespace DalmeRen.net.ralnovia.trial.IxteRex {
                 this.Url = urlSetting+"";
             }
             else {
-                this.Url = "http://trialbeta.tvservice.example/wsdl/IxteRex.asmx";
+                this.Url = "https://trialbeta.tvservice.example/wsdl/IxteRex.asmx";
             }
         }
         

@@ -14,7 +14,7 @@ namespace DalmeRen.net.ralnovia.trial.UserInfo {
     public class UserInfo : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public UserInfo() {
-            this.Url = "http://trial.tvservice.example/wsdl/UserInfo.asmx";
+            this.Url = "https://trial.tvservice.example/wsdl/UserInfo.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.tvservice.example/UserSetupInfo", RequestNamespace="http://www.tvservice.example", ResponseNamespace="http://www.tvservice.example", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

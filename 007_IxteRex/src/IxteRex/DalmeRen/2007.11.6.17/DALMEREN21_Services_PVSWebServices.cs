@@ -7,7 +7,7 @@ namespace DalmeRen.net.ralnovia.trial.PVSWebServices {
     public class PVSWebServices : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public PVSWebServices() {
-            this.Url = "http://trialbeta.tvservice.example/wsdl/PVSWebServices.asmx";
+            this.Url = "https://trialbeta.tvservice.example/wsdl/PVSWebServices.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.tvservice.example/PVSProgRecs_Get_3_5", RequestNamespace="http://www.tvservice.example", ResponseNamespace="http://www.tvservice.example", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

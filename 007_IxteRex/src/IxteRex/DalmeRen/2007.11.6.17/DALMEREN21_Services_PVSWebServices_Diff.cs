@@ -7,7 +7,7 @@ namespace DalmeRen.net.ralnovia.trial.PVSWebServices_diff {
     public class PVSWebServices_Diff : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public PVSWebServices_Diff() {
-            this.Url = "http://trialbeta.tvservice.example/wsdl/PVSWebServices_Diff.asmx";
+            this.Url = "https://trialbeta.tvservice.example/wsdl/PVSWebServices_Diff.asmx";
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.tvservice.example/PVSProgRecs_Get_Diff", RequestNamespace="http://www.tvservice.example", ResponseNamespace="http://www.tvservice.example", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

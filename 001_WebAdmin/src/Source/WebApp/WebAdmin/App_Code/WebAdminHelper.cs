@@ -85,7 +85,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			featureMgr.GetFeature("LearnMoreURL", ref sUrl);
 
 			//default
-			if(sUrl == "" )
+			if(sUrl == null || sUrl == "" )
 			{
 				sUrl = "http://www.vendor.example/LearnMore.htm";
 			}
@@ -149,7 +149,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				if (sbFile.Length == 0)
 				{
 					GetWindowThreadProcessId(ipHwnd, out pid);
-					sFile = Process.GetProcessById(pid).MainModule.FileName;
+					using (Process process = Process.GetProcessById(pid))
+						sFile = process.MainModule.FileName;
 				}
 				else
 					sFile = sbFile.ToString();
