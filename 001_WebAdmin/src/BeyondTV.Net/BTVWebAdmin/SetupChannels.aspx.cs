@@ -454,6 +454,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
         {
             if (ChannelTable.Visible)
             {
+                SaveChannelRows();
+                SaveLineupName();
+                SaveLineup();
+
                 CurrentSelectedIndexHidden.Value = Convert.ToString(ChannelRangeBox.SelectedIndex);
                 PopulateChannels();
 
