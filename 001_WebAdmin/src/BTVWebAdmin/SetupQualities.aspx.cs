@@ -195,7 +195,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     _DIVXProfiles.Sort(new ProfileComparer());
                     foreach (PVSCOMBaseLib.SSProps sProfile in _DIVXProfiles)
                     {
-                        ProfileTable.Rows.Add(GetProfileRow(sProfile));
+                        try
+                        {
+                            ProfileTable.Rows.Add(GetProfileRow(sProfile));
+                        }
+                        catch {}
                     }
                 }
             }
@@ -248,8 +252,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 {
                     SSProps cSX = (SSProps) x;
                     SSProps cSY = (SSProps) y;
-                    long lX = Convert.ToInt64 (SetupQualities.GetBitrate(cSX));
-                    long lY = Convert.ToInt64 (SetupQualities.GetBitrate(cSY));
+                    string sX = SetupQualities.GetBitrate(cSX), sY = SetupQualities.GetBitrate(cSY);
+                    long lX = sX == string.Empty ? -1 : Convert.ToInt64 (sX); // an unreadable bitrate sorts first
+                    long lY = sY == string.Empty ? -1 : Convert.ToInt64 (sY);
                     
   
                     if (  lX > lY ) //greater than
@@ -342,7 +347,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             newRow.Cells.Add(BitrateCell);
 
 			HtmlTableCell ProfileNameCell = new HtmlTableCell();
-            ProfileNameCell.Controls.Add(new LiteralControl ("<font class=\"body\"><b>&nbsp;"+sProfileName + "</b></font>&nbsp;<font class=\"noWarningSpecial\">" +
+            ProfileNameCell.Controls.Add(new LiteralControl ("<font class=\"body\"><b>&nbsp;"+HttpUtility.HtmlEncode(sProfileName) + "</b></font>&nbsp;<font class=\"noWarningSpecial\">" +
                                                          sReason + "</font>"));
             newRow.Cells.Add(ProfileNameCell);
 
