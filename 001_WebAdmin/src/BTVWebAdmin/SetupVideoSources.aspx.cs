@@ -471,11 +471,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			HtmlTableCell nameCell = new HtmlTableCell();
 			if( isEnabled == "False" )
 			{
-				nameCell.Controls.Add(new LiteralControl("<font color=\"#ffffff\" class=\"body\"><b>&nbsp;" + name + "</b></font>"));
+				nameCell.Controls.Add(new LiteralControl("<font color=\"#ffffff\" class=\"body\"><b>&nbsp;" + Server.HtmlEncode(name) + "</b></font>"));
 			}
 			else
 			{
-				nameCell.Controls.Add(new LiteralControl("<font class=\"body\"><b>&nbsp;" + name + "</b></font>"));
+				nameCell.Controls.Add(new LiteralControl("<font class=\"body\"><b>&nbsp;" + Server.HtmlEncode(name) + "</b></font>"));
 			}
 
 			newRow.Cells.Add(nameCell);

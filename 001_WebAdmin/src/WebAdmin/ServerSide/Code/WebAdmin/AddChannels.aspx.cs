@@ -56,7 +56,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				//label
 				_lineup.GetProperty("Name", ref strLineupName);
-				NameLabel.Text = strLineupName;
+				NameLabel.Text = Server.HtmlEncode(strLineupName);
 				NameLabel.Visible = true;
 
 			}
