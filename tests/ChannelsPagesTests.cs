@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using PVSCOMBaseLib;
 using PVSConfigServiceLib;
@@ -65,7 +66,7 @@ namespace BeyondTV.Tests
         [Fact]
         public void ChannelEditIsSavedAndShownAgain()
         {
-            string guid = AddLineup("Edit lineup", 2, 3);
+            string guid = AddLineup("Edit lineup", Enumerable.Range(2, 101).ToArray());
             var b = new Browser(_site).SignIn();
             b.Get("/SetupChannels.aspx?mode=edit&guid=" + guid);
             b.Post(new Dictionary<string, string> { ["TextBoxName"] = "Renamed lineup", ["stationname_0"] = "News One",
@@ -78,14 +79,21 @@ namespace BeyondTV.Tests
             Assert.Contains("value=\"NEWS\"", html);
             Assert.Matches("<input[^>]*name=\"hide_1\"[^>]*checked", html);
             Assert.DoesNotMatch("<input[^>]*name=\"hide_0\"[^>]*checked", html);
+
+            // Jumping to the next range keeps the edits of this one.
+            b.Post(new Dictionary<string, string> { ["stationname_0"] = "Jumped", ["ChannelRangeBox"] = "102 - 102" }, "ChannelRangeBox");
+            Assert.Contains("<td>102</td>", b.Html);
+            SSProps first = null;
+            Lineup(guid).ItemByIndex(0, ref first);
+            Assert.Equal("Jumped", Property(first, "StationName"));
         }
 
         [Fact]
         public void ChannelRangeIsAddedAndABadRangeAddsNothing()
         {
-            string guid = AddLineup("Range lineup", 1);
+            string guid = AddLineup("Range <i>lineup</i>", 1);
             var b = new Browser(_site).SignIn();
-            Assert.Contains("Range lineup", b.Get("/AddChannels.aspx?guid=" + guid));
+            Assert.Contains("Range &lt;i&gt;lineup&lt;/i&gt;", b.Get("/AddChannels.aspx?guid=" + guid));
 
             string html = b.Post(new Dictionary<string, string> { ["ChannelMin"] = "3", ["ChannelMax"] = "x", ["AddRange"] = "Add Channels" });
             Assert.Contains("The last channel must be a number.", html);
@@ -127,7 +135,7 @@ namespace BeyondTV.Tests
             string saved = null, xml;
             _config.GetDevices(ref saved);
             var devices = new SSPropsCollectionClass();
-            foreach (string name in new[] { "Source A", "Source B" })
+            foreach (string name in new[] { "Source A & <i>1</i>", "Source B" })
             {
                 var d = new SSPropsClass();
                 d.SetProperty("Guid", Guid.NewGuid().ToString());
@@ -143,7 +151,7 @@ namespace BeyondTV.Tests
                 b.Get("/SetupVideoSources.aspx");
                 b.Post(new Dictionary<string, string> { ["btnEnable_0"] = "Disable" });
                 Assert.Matches("name=\"btnEnable_0\" value=\"Enable\"", b.Html);
-                Assert.Contains("#ffffff\" class=\"body\"><b>&nbsp;Source A", b.Html);
+                Assert.Contains("#ffffff\" class=\"body\"><b>&nbsp;Source A &amp; &lt;i&gt;1&lt;/i&gt;", b.Html);
 
                 string html = b.Post(new Dictionary<string, string> { ["btnMoveDown_0"] = "Down" });
                 Assert.True(html.IndexOf("Source B") < html.IndexOf("Source A"));
@@ -165,7 +173,7 @@ namespace BeyondTV.Tests
             profiles.Deserialize(xml);
             var p = new SSPropsClass();
             p.SetProperty("Guid", guid);
-            p.SetProperty("Name", "Throwaway quality");
+            p.SetProperty("Name", "Throwaway <b>quality</b>");
             p.SetProperty("Type", "QUALITY_TYPE_STREAMING");
             p.SetProperty("AudioBitrate", "64000");
             p.SetProperty("VideoBitrate", "300000");
@@ -174,9 +182,9 @@ namespace BeyondTV.Tests
             _config.SetProfiles(xml, 1);
 
             var b = new Browser(_site).SignIn();
-            Assert.Contains("Throwaway quality", b.Get("/SetupQualities.aspx"));
+            Assert.Contains("Throwaway &lt;b&gt;quality&lt;/b&gt;", b.Get("/SetupQualities.aspx"));
             string html = b.Get("/SetupQualities.aspx?action=delete&guid=" + guid);
-            Assert.DoesNotContain("Throwaway quality", html);
+            Assert.DoesNotContain("Throwaway", html);
             Assert.Contains("Windows Media Qualities", html);
             _config.GetProfiles(ref xml);
             Assert.DoesNotContain(guid, xml);
