@@ -93,7 +93,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			if (Page.IsValid)
 			{
 				this.SaveSettings();
-				SetSuccessMessage(SUCCESS_MSG);
+				if (MessageLabel.Text != FAILURE_MSG)
+					SetSuccessMessage(SUCCESS_MSG);
 			}
 			else
 			{
@@ -143,7 +144,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     }
 
                     System.Diagnostics.Debug.WriteLine(folder.Name + ", " + folder.FullName);
-					ListItem item = new ListItem(folder.Name, folder.FullName);
+					ListItem item = new ListItem(displayName, folder.FullName);
 					this.TargetVideoFolderBox.Items.Add(item);
 				}
 				this.SetSelectedByValue(this.TargetVideoFolderBox, val);
@@ -244,6 +245,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				profiles.GetCount(out ProfileListCount);
 
 				// populate the list
+				this.WMVTranscodeQualityBox.Items.Clear();
+				this.DivXTranscodeQualityBox.Items.Clear();
 				for (uint x=0; x<ProfileListCount; x++)
 				{
 					// get the list of profiles
