@@ -308,9 +308,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			String pvsMediaFullname = Request.QueryString["show"];
 			RalnoVia.BeyondTV.Library.PVSMedia media = libraryManagerSingleton.GetItemByFullname(pvsMediaFullname);
 
-			TitleLabel.Text = media.Title;
-			FilenameLabel.Text = media.Name;
-			SourceVideoFolderLabel.Text = media.Folder;
+			TitleLabel.Text = HttpUtility.HtmlEncode(media.Title);
+			FilenameLabel.Text = HttpUtility.HtmlEncode(media.Name);
+			SourceVideoFolderLabel.Text = HttpUtility.HtmlEncode(media.Folder);
 			hiddenFullName.Value = media.FullName;
 
 			// Set all the controls to the default Config Values.
@@ -474,7 +474,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			// Set the file format if it's not being overridden
 			if (!checkFormatOverride.Checked)
 			{
-				SetSelectedByText(lbFileFormat, lbFileFormat.SelectedItem.Text);
+				SetSelectedByText(lbFileFormat, labelFileFormat.Text);
 			}
 
 			if (lbFileFormat.SelectedValue == "3")
@@ -492,7 +492,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					if (WMVQualityBox.Items.Count == 0)
 					{
 						SetFailureMessage();
-						return;
+						throw new InvalidOperationException(FAILURE_MSG);
 					}
 
 					taskProps.SetProperty("FileFormat", "Windows Media");
@@ -514,7 +514,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					if (DIVXQualityBox.Items.Count == 0)
 					{
 						SetFailureMessage();
-						return;
+						throw new InvalidOperationException(FAILURE_MSG);
 					}
 
 					taskProps.SetProperty("FileFormat", "DivX AVI");
@@ -593,7 +593,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					if (WMVQualityBox.Items.Count == 0)
 					{
 						SetFailureMessage();
-						return;
+						throw new InvalidOperationException(FAILURE_MSG);
 					}
 
 					taskProps.SetProperty("FileFormat", "Windows Media");
@@ -614,7 +614,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					if (DIVXQualityBox.Items.Count == 0)
 					{
 						SetFailureMessage();
-						return;
+						throw new InvalidOperationException(FAILURE_MSG);
 					}
 
 					taskProps.SetProperty("FileFormat", "DivX AVI");
