@@ -42,6 +42,26 @@ namespace BeyondTV.Tests
         static string File(SSTaskListClass list) { string file, task; list.GetCurrentFileAndTask(out file, out task); return file; }
         static SSTASK_STATE State(SSTaskListClass list) { SSTASK_STATE state; list.GetState(out state); return state; }
 
+        // The property name that the page submitted with the task list last queued for file.
+        string Submitted(string file, string name)
+        {
+            string value = null;
+            uint count = 0;
+            _tasks.GetCount(ref count);
+            for (uint i = 0; i < count; i++)
+            {
+                string xml = null, props;
+                _tasks.ItemByIndex(i, ref xml);
+                var list = new PVSCOMBaseLib.SSPropsClass();
+                list.Deserialize(xml);
+                list.GetProperty("Props", out props);
+                var submitted = new PVSCOMBaseLib.SSPropsClass();
+                submitted.Deserialize(props);
+                if (list.Has("File", file)) submitted.GetProperty(name, out value);
+            }
+            return value;
+        }
+
         // Queues a ShowSqueeze task for file straight at the task list; returns its id.
         Guid Queue(string file)
         {
@@ -79,31 +99,66 @@ namespace BeyondTV.Tests
         [Fact]
         public void QueueAShowSqueezeWithTheDefaults()
         {
-            string show = Show("Nova - Squeeze.mpg");
+            string show = Show("Nova & Co - Squeeze.mpg");
             var b = new Browser(_site).SignIn();
-            Assert.Contains(">Nova<", b.Get("/ShowSqueezeGen.aspx?show=" + HttpUtility.UrlEncode(show)));
+            Assert.Contains(">Nova &amp; Co<", b.Get("/ShowSqueezeGen.aspx?show=" + HttpUtility.UrlEncode(show)));
             Assert.Contains("The Show Squeeze Job has been added successfully.", b.Post(Click("SubmitButton", "Squeeze")));
             var list = Queued().FindLast(l => File(l) == show);
             Assert.Equal(SSTASK_STATE.SSTASK_WAITING, State(list));
         }
 
         [Fact]
+        public void QueueAShowSqueezeWithChosenSettings()
+        {
+            string show = Show("Nova - Chosen.mpg");
+            var b = new Browser(_site).SignIn();
+            b.Get("/ShowSqueezeGen.aspx?show=" + HttpUtility.UrlEncode(show));
+            b.Post(new Dictionary<string, string> { { "lbShowOptions", "1" } }, "lbShowOptions");
+            // a format chosen and then the override undone: the shown default is used
+            b.Post(new Dictionary<string, string> { { "checkFormatOverride", "on" } }, "checkFormatOverride");
+            b.Post(new Dictionary<string, string> { { "lbFileFormat", "1" } }, "lbFileFormat");
+            b.Post(new Dictionary<string, string> { { "checkFormatOverride", null } }, "checkFormatOverride");
+            Assert.Contains("The Show Squeeze Job has been added successfully.", b.Post(Click("SubmitButton", "Squeeze")));
+            Assert.Equal("Windows Media", Submitted(show, "FileFormat"));
+        }
+
+        [Fact]
+        public void OverridingTheQualityWithNoneToChooseQueuesNothing()
+        {
+            string show = Show("Nova - No Quality.mpg");
+            var config = new PVSConfigServiceLib.PVSConfigSingletonClass();
+            string profiles = null;
+            config.GetProfiles(ref profiles);
+            var b = new Browser(_site).SignIn();
+            try
+            {
+                config.SetProfiles("<collection></collection>", 0);
+                b.Get("/ShowSqueezeGen.aspx?show=" + HttpUtility.UrlEncode(show));
+            }
+            finally { config.SetProfiles(profiles, 0); }
+            b.Post(new Dictionary<string, string> { { "lbShowOptions", "1" } }, "lbShowOptions");
+            b.Post(new Dictionary<string, string> { { "checkWMVOverride", "on" } }, "checkWMVOverride");
+            Assert.Contains("The Show Squeeze Job was not added successfully.", b.Post(Click("SubmitButton", "Squeeze")));
+            Assert.Null(Queued().Find(l => File(l) == show));
+        }
+
+        [Fact]
         public void ViewATaskStartItAndDeleteIt()
         {
-            Guid id = Queue("/recordings/actions.mpg");
+            Guid id = Queue("/recordings/Tom & Jerry.mpg");
             var b = new Browser(_site).SignIn();
             string html = b.Get("/ShowSqueezeActions.aspx?id=" + id);
-            Assert.Contains("/recordings/actions.mpg", html);
+            Assert.Contains("/recordings/Tom &amp; Jerry.mpg", html);
             Assert.Contains(">WAITING<", html);
 
             html = b.Post(Click("StartButton", "Start"));
             Assert.Contains("The job has been started.", html);
             Assert.Contains(">RUNNING<", html);
             Assert.Contains("<li>Created at:", html);
-            Assert.Equal(SSTASK_STATE.SSTASK_RUNNING, State(Queued().Find(l => File(l) == "/recordings/actions.mpg")));
+            Assert.Equal(SSTASK_STATE.SSTASK_RUNNING, State(Queued().Find(l => File(l) == "/recordings/Tom & Jerry.mpg")));
 
             b.Post(Click("DeleteButton", "Delete"));
-            Assert.Null(Queued().Find(l => File(l) == "/recordings/actions.mpg"));
+            Assert.Null(Queued().Find(l => File(l) == "/recordings/Tom & Jerry.mpg"));
         }
 
         [Fact]
@@ -145,9 +200,9 @@ namespace BeyondTV.Tests
         [Fact]
         public void SmartChaptersNeedTheUpgrade()
         {
-            string show = Show("Nova - Chapters.mpg");
+            string show = Show("Nova & Co - Chapters.mpg");
             var b = new Browser(_site).SignIn();
-            Assert.Contains(">Nova<", b.Get("/SmartChapterGen.aspx?show=" + HttpUtility.UrlEncode(show)));
+            Assert.Contains(">Nova &amp; Co<", b.Get("/SmartChapterGen.aspx?show=" + HttpUtility.UrlEncode(show)));
             Assert.Contains("The Smart Chapter Job was not added successfully.", b.Post(Click("SubmitButton", "Create")));
             Assert.Null(Queued().Find(l => File(l) == show));
         }

@@ -159,7 +159,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 									EndString = "<li>Failed at: "+TaskEnd.ToString();
 									if( TaskStatusString != null && TaskStatusString != string.Empty )
 									{
-										ErrorString = "<li> Error: "+TaskStatusString;
+										ErrorString = "<li> Error: "+HttpUtility.HtmlEncode(TaskStatusString);
 									}
 									break;
 								case BTVTaskLib.SSTASK_STATE.TSTAT_ABORTED:
@@ -177,7 +177,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
               newRow.Cells.Add(jobInformationCell);
 
               HtmlTableCell taskCell = new HtmlTableCell();
-              taskCell.Controls.Add(new LiteralControl(CurrentFile + " - " + CurrentTaskDescription+"<br>"));
+              taskCell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(CurrentFile + " - " + CurrentTaskDescription)+"<br>"));
               taskCell.Controls.Add(new LiteralControl(CurrentString));
               taskCell.Controls.Add(new LiteralControl(StartString));
               taskCell.Controls.Add(new LiteralControl(EndString));

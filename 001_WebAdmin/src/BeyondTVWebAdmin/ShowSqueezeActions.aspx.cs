@@ -121,8 +121,8 @@ status = "UNKNOWN";
 break;
 }
 				
-TitleLabel.Text = title;
-PathLabel.Text = path;
+TitleLabel.Text = HttpUtility.HtmlEncode(title);
+PathLabel.Text = HttpUtility.HtmlEncode(path);
 StatusLabel.Text = status;
 
 DetailsCell.Controls.Add(new LiteralControl(statusOut));
@@ -133,6 +133,8 @@ DetailsCell.Controls.Add(new LiteralControl(errorOut));
 }
 catch
 {
+if (!MessagePanel.Visible)
+SetFailureMessage(GUID_MISSING_MSG);
 }
 }
 
@@ -202,7 +204,7 @@ private void GetFailedMessage(BTVTaskListProcessorLib.SSTaskListClass batchList,
 		batchList.GetStatusString(out errorMessage); 
 	
 		if ((errorMessage != null) && (errorMessage != String.Empty))
-			htmlOut = "\r\n<li> Error: " + errorMessage; 
+			htmlOut = "\r\n<li> Error: " + HttpUtility.HtmlEncode(errorMessage); 
 	}
 	catch
 	{

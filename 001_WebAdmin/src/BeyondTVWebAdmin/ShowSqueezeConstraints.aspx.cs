@@ -144,9 +144,10 @@ processor.SetTimeConstraint(start, end);
 
 SetSuccessMessage();
 }
-catch
+catch (Exception ex)
 {
 SetFailureMessage();
+MessageLabel.Text += "<br>" + Server.HtmlEncode(ex.Message);
 }
 }
 

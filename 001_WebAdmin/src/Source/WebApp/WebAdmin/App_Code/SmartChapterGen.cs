@@ -61,13 +61,14 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			{
 				lms = ( LibraryManagerSingleton )Activator.GetObject( typeof( LibraryManagerSingleton ), "http://localhost:8131/LibraryManagerRemote.soap" );
 				show = ( PVSMedia ) lms.GetItemByFullname( sFullname );
-				TitleLabel.Text = show.Title;
-				PathLabel.Text = show.FullName;
-				VideoFolderLabel.Text = show.Folder;
+				TitleLabel.Text = HttpUtility.HtmlEncode(show.Title);
+				PathLabel.Text = HttpUtility.HtmlEncode(show.FullName);
+				VideoFolderLabel.Text = HttpUtility.HtmlEncode(show.Folder);
 
 			}
 			catch
 			{
+				SetFailureMessage();
 			}
 
 		}
@@ -88,7 +89,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				}				
 
 				SSProps taskSpecificProps = new SSPropsClass();
-				taskSpecificProps.SetProperty("FilePathIn", PathLabel.Text);
+				taskSpecificProps.SetProperty("FilePathIn", HttpUtility.HtmlDecode(PathLabel.Text));
 				taskSpecificProps.SetProperty("Deferred", (NowLaterBox.SelectedValue == "0") ? "TRUE" : "FALSE");
 
 				string SmartPropsXML;
