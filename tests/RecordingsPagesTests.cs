@@ -75,6 +75,11 @@ namespace BeyondTV.Tests
 
         static int Count(string html, string text) { return Regex.Matches(html, Regex.Escape(text)).Count; }
 
+        static int Options(string html, string list)
+        {
+            return Count(Regex.Match(html, "<select name=\"" + list + "\".*?</select>", RegexOptions.Singleline).Value, "<option");
+        }
+
         [Fact]
         public void ManualJobIsCreatedAndListed()
         {
@@ -82,6 +87,10 @@ namespace BeyondTV.Tests
             // a postback lists each tuner once, as the first page did
             int sources = VideoSources(b.Get("/EditJob.aspx?mode=new"));
             Assert.Equal(sources, VideoSources(b.Post(new Dictionary<string, string>(), "TargetStartMonthBox")));
+            // a reset lists each choice once
+            string page = b.Get("/EditJob.aspx?mode=new"), reset = b.Post(new Dictionary<string, string> { ["ResetButton"] = "Reset" });
+            foreach (string list in new[] { "lbSmartSkip", "ShowSqueezeBox", "VideoFolderBox", "TargetStartYearBox", "ManualRepeatBox" })
+                Assert.Equal(Options(page, list), Options(reset, list));
             string html = b.Post(new Dictionary<string, string> { ["TitleText"] = "Created Show", ["SubmitButton"] = "Save" });
             Assert.EndsWith("/SetupRecordings.aspx", b.Url);
             Assert.Matches("<td>Created Show</td><td>Once</td>", html);
@@ -102,15 +111,22 @@ namespace BeyondTV.Tests
             string jobs = null;
             _scheduler.GetJobs(ref jobs);
             Assert.Contains("<p n=\"Description\">Playoff game</p>", jobs);
+            // a save that fails says so; a stored title with markup is shown as it reads
+            Assert.Contains("The settings were not saved.", b.Post(new Dictionary<string, string> { ["ChannelBox"] = null, ["SubmitButton"] = "Save" }));
+            string other = AddJob("Tom & <b>Jerry</b>", DateTime.Now.AddDays(2), "Once");
+            Assert.Contains(">Tom &amp; &lt;b&gt;Jerry&lt;/b&gt;</span>", b.Get("/EditJob.aspx?mode=edit&job=" + other));
         }
 
         [Fact]
         public void DeletedJobLeavesTheList()
         {
             AddJob("Delete Me", DateTime.Now.AddDays(3), "Once");
+            AddJob("Keep <b>Me</b> & Co", DateTime.Now.AddDays(3), "Once");
             var b = new Browser(_site).SignIn();
             string button = Button(b.Get("/SetupRecordings.aspx"), "Delete Me", "Delete this Job");
-            Assert.DoesNotContain("<td>Delete Me</td>", b.Post(new Dictionary<string, string> { [button] = "Delete this Job" }));
+            string html = b.Post(new Dictionary<string, string> { [button] = "Delete this Job" });
+            Assert.DoesNotContain("<td>Delete Me</td>", html);
+            Assert.Contains("<td>Keep &lt;b&gt;Me&lt;/b&gt; &amp; Co</td>", html);
         }
 
         [Fact]
@@ -134,9 +150,11 @@ namespace BeyondTV.Tests
         public void UpcomingRecordingsAreListedAndOneIsDeleted()
         {
             AddJob("Daily Show", DateTime.Now.AddHours(1), "Daily");
+            AddJob("News & <b>Weather</b>", DateTime.Now.AddDays(2), "Once");
             var b = new Browser(_site).SignIn();
             string html = b.Get("/SetupRecordings.aspx?display=ur");
             Assert.Equal(7, Count(html, "<td>Daily Show</td>"));
+            Assert.Contains("<td>News &amp; &lt;b&gt;Weather&lt;/b&gt;</td>", html);
             html = b.Post(new Dictionary<string, string> { [Button(html, "Daily Show", "Delete this episode")] = "Delete this episode" });
             Assert.EndsWith("/SetupRecordings.aspx?display=ur", b.Url);
             Assert.Equal(6, Count(html, "<td>Daily Show</td>"));
@@ -175,6 +193,11 @@ namespace BeyondTV.Tests
                 b.Get("/LiveTV.aspx?mode=SetChannel&SessionGuid=" + session + "&channel=" + id);
                 b.Get("/LiveTV.aspx?mode=KeepAlive&SessionGuid=" + session);
                 Assert.Contains("value=\"" + session + "\" name=\"SessionGuidBox\"", b.Get("/LiveTV.aspx?mode=Existing&guid=" + session));
+                // posted back, the page keeps its session and lists each channel once
+                int listed = Options(b.Html, "ChannelList");
+                string html = b.Post(new Dictionary<string, string>());
+                Assert.Contains("value=\"" + session + "\" name=\"SessionGuidBox\"", html);
+                Assert.Equal(listed, Options(html, "ChannelList"));
                 _scheduler.GetChannel(new Guid(session), ref channel);
                 Assert.Equal(id, channel);
                 b.Get("/LiveTV.aspx?mode=KeepAlive&SessionGuid=" + Guid.NewGuid());
@@ -214,6 +237,42 @@ namespace BeyondTV.Tests
             string jobs = null;
             _scheduler.GetJobs(ref jobs);
             Assert.DoesNotContain("Zero Show", jobs);
+            // with no channel chosen the page says so and schedules nothing
+            Assert.Contains("no channel is selected", b.Post(new Dictionary<string, string> { ["TitleBox"] = "No Channel Show", ["LengthMinuteBox"] = "30", ["ChannelBox"] = null, ["Submit"] = "Record" }));
+            _scheduler.GetJobs(ref jobs);
+            Assert.DoesNotContain("No Channel Show", jobs);
+        }
+
+        [Fact]
+        public void RecordNowSourceWhoseLineupLacksTheChosenChannel()
+        {
+            string saved = null, xml;
+            _config.GetUserLineups(ref saved);
+            try
+            {
+                // a second lineup, whose channel the sources' own (first) lineup lacks
+                var lineups = new PVSLineupCollection2Class();
+                lineups.Deserialize(saved);
+                var lineup = new PVSChannelCollection2Class();
+                lineup.SetProperty("Guid", Guid.NewGuid().ToString());
+                lineup.SetProperty("Name", "Second lineup");
+                lineup.SetProperty("DalmeRenLineup", "False");
+                var channel = new SSPropsClass();
+                channel.SetProperty("TMSChannel", "913"); channel.SetProperty("StationName", "Station 913");
+                channel.SetProperty("StationCallsign", "ST913"); channel.SetProperty("Display", "TRUE");
+                lineup.Insert(channel);
+                lineups.Insert(lineup);
+                lineups.Serialize(out xml);
+                _config.SetUserLineups(xml);
+                channel.GetProperty("UniqueChannelID", out string id);
+
+                var b = new Browser(_site).SignIn();
+                string source = Regex.Match(b.Get("/RecordNow.aspx"), "<option[^>]*value=\"([^\"]+)\">[^<]*</option>\\s*</select>").Groups[1].Value;
+                Assert.Contains("913 - Station 913", b.Html);
+                string html = b.Post(new Dictionary<string, string> { ["ChannelBox"] = id, ["SourceBox"] = source }, "SourceBox");
+                Assert.DoesNotContain("913 - Station 913", html);
+            }
+            finally { _config.SetUserLineups(saved); }
         }
     }
 }

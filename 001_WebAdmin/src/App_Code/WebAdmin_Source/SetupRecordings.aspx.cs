@@ -30,7 +30,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private readonly string DISPLAY = "display";
 
 		private readonly string RECORDING_STOPPED = "The recording was stopped successfully.";
-		private readonly string RECORDING_STOP_FAILED = "The recording was stopped successfully.";
+		private readonly string RECORDING_STOP_FAILED = "The recording could not be stopped.";
+		private readonly string RECORDING_DELETE_FAILED = "The episode could not be deleted.";
+		private readonly string JOB_DELETE_FAILED = "The job could not be deleted.";
 
 		private PVSSchedulerServiceLib.IPVSScheduler	_scheduler;
 
@@ -60,13 +62,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private void UpcomingRecordingsDeleteButton_Command(Object sender, System.Web.UI.WebControls.CommandEventArgs e) 
 		{
 			DeleteRecording(e.CommandArgument.ToString());
-			Response.Redirect("/SetupRecordings.aspx?display=ur");
+			if (!MessagePanel.Visible) Response.Redirect("/SetupRecordings.aspx?display=ur");
 		}
 
 		private void JobsDeleteButton_Command(Object sender, System.Web.UI.WebControls.CommandEventArgs e)
 		{
 			DeleteJob(e.CommandArgument.ToString());
-			Response.Redirect("/SetupRecordings.aspx");
+			if (!MessagePanel.Visible) Response.Redirect("/SetupRecordings.aspx");
 		}
 
 		private void Page_Load(object sender, System.EventArgs e)
@@ -168,6 +170,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
@@ -191,7 +194,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
-				// Do nothing
+				SetFailureMessage(RECORDING_DELETE_FAILED);
 			}
 		}
 
@@ -203,7 +206,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
-				// Do nothing
+				SetFailureMessage(JOB_DELETE_FAILED);
 			}
 		}
 
@@ -276,7 +279,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					// Job Title
 					string s = null;
 					job.GetProperty("DisplayTitle", ref s);
-					cell.Controls.Add(new LiteralControl(s));
+					cell.Controls.Add(new LiteralControl(Server.HtmlEncode(s)));
 					row.Cells.Add(cell);
 
 					// Repeat Setting
@@ -388,13 +391,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
 						title = title + ": " + epTitle;
 					}
 
-					cell.Controls.Add(new LiteralControl(title));
+					cell.Controls.Add(new LiteralControl(Server.HtmlEncode(title)));
 					row.Cells.Add(cell);
 
 					// Channel
 					cell = new HtmlTableCell();
 					rec.GetProperty("Channel", ref property);
-					cell.Controls.Add(new LiteralControl(property));
+					cell.Controls.Add(new LiteralControl(Server.HtmlEncode(property)));
 					row.Cells.Add(cell);
 
 					// Date

@@ -133,6 +133,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
                         liveTV.ExistingWebSession(guid, ref _guid);
                     }
                 }
+                else
+                {
+                    _guid = new Guid(SessionGuidBox.Text);
+                }
                 ChannelList.Attributes.Add("onChange", "javascript:changeChannel();");
 
                 string channelID = string.Empty;
@@ -164,6 +168,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         {
             PVSConfigServiceLib.IPVSConfig config = new PVSConfigServiceLib.PVSConfigSingletonClass();
             string lineup = null;
+            ChannelList.Items.Clear();
             config.GetUnifiedLineup(ref lineup);
             _channels = new PVSCOMBaseLib.PVSChannelCollection2Class();
      

@@ -61,7 +61,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 			SourceBox.SelectedValue = Request.Form["SourceBox"];
 
 			PopulateChannelBox(Request.Form["SourceBox"]);
-			ChannelBox.SelectedValue = Request.Form["ChannelBox"];
+			SetSelectedByValue(ChannelBox, Request.Form["ChannelBox"]);
 
 			LengthHourBox.SelectedValue = Request.Form["LengthHourBox"];
 			LengthMinuteBox.SelectedValue = Request.Form["LengthMinuteBox"];
@@ -195,7 +195,9 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 					}	// if
 				}	// for
 			}
-			catch { }
+			catch {
+				SetFailureMessage(CHANNELS_FAILURE_MSG);
+			}
 		}
 
 		/// <summary>
@@ -216,6 +218,10 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 			newJob.SetProperty("UniqueChannelID", ChannelBox.SelectedValue);
 
 			// Set the job's channel number
+			if (ChannelBox.SelectedItem == null) {
+				SetFailureMessage(NO_CHANNEL_MSG);
+				return;
+			}
 			string channelNum
 				= ChannelBox.SelectedItem.Text.Substring(0, ChannelBox.SelectedItem.Text.IndexOf(" -"));
 			newJob.SetProperty("Channel", channelNum);
@@ -376,6 +382,8 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 		#region Misc Variables
 
 		private readonly string FAILURE_MSG = "The recording was not scheduled, most likely due to a conflict with a current recording.";
+		private readonly string NO_CHANNEL_MSG = "The recording was not scheduled: no channel is selected.";
+		private readonly string CHANNELS_FAILURE_MSG = "The channels could not be listed.";
 
 		#endregion
 	}

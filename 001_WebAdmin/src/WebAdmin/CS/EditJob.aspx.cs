@@ -270,6 +270,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 
 			uint duration = WebAdminHelper.GetMinutesFromULong(filetime);
+			string hour = LengthHourBox.SelectedValue, minute = LengthMinuteBox.SelectedValue;
 			if (duration < 60)
 			{
 				LengthHourBox.SelectedIndex = 0;
@@ -283,6 +284,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					ListItem item = new ListItem(i.ToString(), i.ToString());
 					LengthHourBox.Items.Add(item);
 				}
+				this.SetSelectedByValue(LengthHourBox, hour);
 			}
 			LengthMinuteBox.Items.Clear();
 			for (uint i = 0; i < Math.Min(duration + 1, 60); i++)
@@ -290,6 +292,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				ListItem item = new ListItem(i.ToString(), i.ToString());
 				LengthMinuteBox.Items.Add(item);
 			}
+			this.SetSelectedByValue(LengthMinuteBox, minute);
 		}
 
 		private void PopulateFromPostBack()
@@ -427,7 +430,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 			// Set Title
 			job.GetProperty("Title", ref tempValue);
-			TitleHeaderLabel.Text = tempValue;
+			TitleHeaderLabel.Text = Server.HtmlEncode(tempValue);
 			TitleText.Text = tempValue;
 
 			// Set Type
@@ -795,6 +798,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			ListItem listItem;
 		
 			string value = null;
+			lbSmartSkip.Items.Clear();
 			this._config.GetProperty("GenChapterList", ref value);
 			if (value == "0")
 			{
@@ -824,6 +828,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			ListItem listItem;
 			
 			string sTranscode = null;
+			ShowSqueezeBox.Items.Clear();
 			this._config.GetProperty("AutoTranscode", ref sTranscode);
 			if (sTranscode == "0")
 			{
@@ -947,6 +952,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			string text;
 			string value;
 			
+			TargetStartYearBox.Items.Clear();
 			for (int i=0; i<8; i++)
 			{
 				text = DateTime.Today.AddYears(i).Year.ToString();
@@ -969,6 +975,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch {}
 			
+			ManualRepeatBox.Items.Clear();
 			if (allowedSchedulingFrequencies == "Once")
 			{
 				listItem = new ListItem ("Once Only", "Once");
@@ -996,6 +1003,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 			LibraryFolder[] libFolders = _libraryMgr.Folders;
 			string storeDefault = null;
+			listbox.Items.Clear();
 			if (bTranscode)
 			{
 				this._config.GetProperty("TranscodeStoreDefault", ref storeDefault);
@@ -1066,9 +1074,12 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				// Edit Job
 				this._scheduler.EditRecordingJob(jobGuid, jobXml);
-				this.SetSuccessMessage();
+				if (!MessagePanel.Visible) this.SetSuccessMessage();
 			}
-			catch {}
+			catch
+			{
+				this.SetFailureMessage(FAILURE_MSG);
+			}
 		}
 
 		private void SetDayOfWeekBox()
@@ -1346,7 +1357,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				showLimits = new ShowLimits (jobGuid, Convert.ToInt32(MaxNumberShowsBox.SelectedValue));
 				_expMgr.SetShowLimits (showLimits);
 			}
-			catch {}				
+			catch
+			{
+				this.SetFailureMessage(FAILURE_MSG);
+			}				
 
 		}
 
