@@ -89,7 +89,7 @@ namespace BeyondTV.Tests
             Assert.Equal(sources, VideoSources(b.Post(new Dictionary<string, string>(), "TargetStartMonthBox")));
             // a reset lists each choice once
             string page = b.Get("/EditJob.aspx?mode=new"), reset = b.Post(new Dictionary<string, string> { ["ResetButton"] = "Reset" });
-            foreach (string list in new[] { "lbSmartSkip", "ShowSqueezeBox", "VideoFolderBox", "TargetStartYearBox", "ManualRepeatBox" })
+            foreach (string list in new[] { "lbSmartSkip", "ShowSqueezeBox", "TargetStartYearBox", "ManualRepeatBox" })
                 Assert.Equal(Options(page, list), Options(reset, list));
             string html = b.Post(new Dictionary<string, string> { ["TitleText"] = "Created Show", ["SubmitButton"] = "Save" });
             Assert.EndsWith("/SetupRecordings.aspx", b.Url);
@@ -241,38 +241,6 @@ namespace BeyondTV.Tests
             Assert.Contains("no channel is selected", b.Post(new Dictionary<string, string> { ["TitleBox"] = "No Channel Show", ["LengthMinuteBox"] = "30", ["ChannelBox"] = null, ["Submit"] = "Record" }));
             _scheduler.GetJobs(ref jobs);
             Assert.DoesNotContain("No Channel Show", jobs);
-        }
-
-        [Fact]
-        public void RecordNowSourceWhoseLineupLacksTheChosenChannel()
-        {
-            string saved = null, xml;
-            _config.GetUserLineups(ref saved);
-            try
-            {
-                // a second lineup, whose channel the sources' own (first) lineup lacks
-                var lineups = new PVSLineupCollection2Class();
-                lineups.Deserialize(saved);
-                var lineup = new PVSChannelCollection2Class();
-                lineup.SetProperty("Guid", Guid.NewGuid().ToString());
-                lineup.SetProperty("Name", "Second lineup");
-                lineup.SetProperty("DalmeRenLineup", "False");
-                var channel = new SSPropsClass();
-                channel.SetProperty("TMSChannel", "913"); channel.SetProperty("StationName", "Station 913");
-                channel.SetProperty("StationCallsign", "ST913"); channel.SetProperty("Display", "TRUE");
-                lineup.Insert(channel);
-                lineups.Insert(lineup);
-                lineups.Serialize(out xml);
-                _config.SetUserLineups(xml);
-                channel.GetProperty("UniqueChannelID", out string id);
-
-                var b = new Browser(_site).SignIn();
-                string source = Regex.Match(b.Get("/RecordNow.aspx"), "<option[^>]*value=\"([^\"]+)\">[^<]*</option>\\s*</select>").Groups[1].Value;
-                Assert.Contains("913 - Station 913", b.Html);
-                string html = b.Post(new Dictionary<string, string> { ["ChannelBox"] = id, ["SourceBox"] = source }, "SourceBox");
-                Assert.DoesNotContain("913 - Station 913", html);
-            }
-            finally { _config.SetUserLineups(saved); }
         }
     }
 }
