@@ -46,17 +46,21 @@ namespace BeyondTV.Tests
         [Fact]
         public void LibraryListsShowsByDateBySeriesAndByFolder()
         {
-            string dir = Folder("lists", true, "Quizzo-Final.mpg", "Quizzo-Heat.wmv", "Drama.avi", "notes.txt", "extra/Cartoonia.mpg");
+            string dir = Folder("lists", true, "Quizzo-Final.mpg", "Quizzo-Heat.wmv", "Drama.avi", "notes.txt", "extra/Cartoonia.mpg", "Rock & Roll-Live.mpg");
             var b = new Browser(_site).SignIn();
             string html = b.Get("/Library.aspx");
             Assert.True(html.IndexOf("Quizzo-Final") < html.IndexOf("Quizzo-Heat") && html.IndexOf("Quizzo-Heat") < html.IndexOf("Drama"));
             Assert.Contains("Cartoonia", html);
             Assert.DoesNotContain("notes", html);
+            Assert.Contains(">Rock &amp; Roll-Live<", html);
 
             b.Post(Fields(), "LinkButtonBySeries");
             html = b.Post(Fields(), Link(b.Html, "Quizzo"));
             Assert.Contains("Quizzo-Heat", html);
             Assert.DoesNotContain("Drama", html);
+            b.Post(Fields(), "LinkButtonAllShows");
+            b.Post(Fields(), "LinkButtonBySeries");
+            Assert.Contains("<b>Rock &amp; Roll</b>", b.Post(Fields(), Link(b.Html, "Rock &amp; Roll")));
 
             b.Post(Fields(), "LinkButtonByFolder");
             html = b.Post(Fields(), Link(b.Html, dir + " (lists)"));
@@ -65,6 +69,8 @@ namespace BeyondTV.Tests
             html = b.Post(Fields(), Link(html, "extra"));
             Assert.Contains("Cartoonia", html);
             Assert.DoesNotContain("Drama", html);
+            new LibraryManagerSingleton().RemoveFolder(dir);
+            Assert.Contains("An error occured when listing the shows.", b.Post(Fields()));
         }
 
         [Fact]
@@ -88,7 +94,7 @@ namespace BeyondTV.Tests
         [Fact]
         public void LibraryOptionsShowsOneRecordingAndDeletesIt()
         {
-            string show = Path.Combine(Folder("options", false, "Opera-Act One.mpg", "libretto.txt"), "Opera-Act One.mpg");
+            string show = Path.Combine(Folder("options", false, "Opera-Act One.mpg", "libretto.txt", "Opera & Ballet.mpg"), "Opera-Act One.mpg");
             Folder("elsewhere", false);
             var b = new Browser(_site).SignIn();
             Assert.Contains("The show was not found.", b.Get("/LibraryOptions.aspx?show=" + HttpUtility.UrlEncode(show.Replace(".mpg", ".txt"))));
@@ -96,6 +102,7 @@ namespace BeyondTV.Tests
             Assert.Contains("Opera-Act One", html);
             Assert.Matches("name=\"ShowSqueezeButton\"[^>]*disabled", html);
             Assert.Matches("name=\"SmartChaptersButton\"[^>]*disabled", html);
+            Assert.Contains("Opera &amp; Ballet", b.Get("/LibraryOptions.aspx?show=" + HttpUtility.UrlEncode(show.Replace("-Act One", " & Ballet"))));
             b.Post(Fields("MoveButton", "Move"));
             Assert.Contains("/LibraryMove.aspx?show=", b.Url);
             b.Get("/LibraryOptions.aspx?show=" + HttpUtility.UrlEncode(show));
@@ -106,8 +113,9 @@ namespace BeyondTV.Tests
         [Fact]
         public void LibraryMoveMovesTheShowAndItsChaptersToAnotherFolder()
         {
-            string from = Folder("from", false, "Voyage.wmv", "Voyage.wmv.chapters.xml"), to = Folder("to", false);
+            string from = Folder("from", false, "Voyage.wmv", "Voyage.wmv.chapters.xml", "Sail & Sea.wmv"), to = Folder("to", false);
             var b = new Browser(_site).SignIn();
+            Assert.Contains("Sail &amp; Sea", b.Get("/LibraryMove.aspx?show=" + HttpUtility.UrlEncode(Path.Combine(from, "Sail & Sea.wmv"))));
             b.Get("/LibraryMove.aspx?show=" + HttpUtility.UrlEncode(Path.Combine(from, "Voyage.wmv")));
             b.Post(Fields("TargetFolderBox", to, "SubmitButton", "Move"));
             for (int i = 0; i < 50 && b.Html.Contains("Waiting"); i++) { System.Threading.Thread.Sleep(200); b.Get(new Uri(b.Url).PathAndQuery); }
@@ -119,11 +127,13 @@ namespace BeyondTV.Tests
         [Fact]
         public void SetupVideoFoldersCreatesEditsAndDeletesFoldersButNotAMissingOne()
         {
-            string dir = Path.Combine(Run.TempDir(), "made");
+            string dir = Path.Combine(Run.TempDir(), "made"), other = Folder("other", false), file = Path.Combine(other, "a file");
+            File.WriteAllText(file, "");
             var b = new Browser(_site).SignIn();
             b.Get("/SetupVideoFolders.aspx");
             b.Post(Fields("CreateButton", "x"));
             Assert.Contains("The folder does not exist.", b.Post(Fields("PathText", dir, "SubmitFolderButton", "x")));
+            Assert.Contains("The folder does not exist.", b.Post(Fields("PathText", Path.Combine(file, "sub"), "CreateDirCheck", "on", "SubmitFolderButton", "x")));
             Assert.False(Directory.Exists(dir));
             string html = b.Post(Fields("PathText", dir, "CreateDirCheck", "on", "txtDescription", "made here", "SubmitFolderButton", "x"));
             Assert.Contains("The Video Folder was created successfully.", html);
@@ -133,10 +143,21 @@ namespace BeyondTV.Tests
             html = b.Post(Fields("txtDescription", "made again", "RecurseBox", "1", "SubmitFolderButton", "x"));
             Assert.Contains(dir + " (made again)", html);
             Assert.True(new LibraryManagerSingleton().GetFolderByFullname(dir).Recurse);
+            b.Post(Fields(), "Edit" + Convert.ToBase64String(Encoding.ASCII.GetBytes(dir)));
+            Assert.Contains("already exists", b.Post(Fields("PathText", other, "SubmitFolderButton", "x")));
+            Assert.Equal("made again", new LibraryManagerSingleton().GetFolderByFullname(dir).Description);
 
             Assert.Contains("The Video Folder was deleted successfully.", b.Post(Fields(), "Delete" + Convert.ToBase64String(Encoding.ASCII.GetBytes(dir))));
             Assert.Null(new LibraryManagerSingleton().GetFolderByFullname(dir));
             Assert.True(Directory.Exists(dir));
+
+            string cafe = Run.TempDir(), first = Path.Combine(cafe, "Caf\u00e9"), second = Path.Combine(cafe, "Caf\u00e8");
+            Directory.CreateDirectory(first);
+            Directory.CreateDirectory(second);
+            new LibraryManagerSingleton().AddFolder(first, false, false, "first cafe", false);
+            new LibraryManagerSingleton().AddFolder(second, false, false, "second cafe", false);
+            b.Get("/SetupVideoFolders.aspx");
+            Assert.Contains("value=\"second cafe\"", b.Post(Fields(), "Edit" + Convert.ToBase64String(Encoding.UTF8.GetBytes(second))));
         }
 
         [Fact]
@@ -178,6 +199,7 @@ namespace BeyondTV.Tests
                     Assert.Equal(expect[i + 1], value);
                 }
                 Assert.Matches("<select disabled=\"disabled\" name=\"SmartSkipBox\"", html);
+                Assert.Single(Regex.Matches(b.Post(Fields("ResetButton", "Reset")), "value=\"\\{P1}\""));
             }
             finally { config.SetProfiles(profiles, 0); }
         }

@@ -36,6 +36,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         private const string SMARTSKIPIMMEDIATE = "Generate Immediately";
         private const string SUCCESS_MSG = "The settings have been successfully saved.";
         private const string FAILURE_MSG = "The settings were not saved (see below).";
+        private const string FOLDERS_FAILURE_MSG = "The video folders could not be listed.";
         
         protected void DefaultQualityBox_Changed (Object sender, EventArgs e)
         {
@@ -230,6 +231,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 config = new PVSConfigServiceLib.PVSConfigSingletonClass();
                 Profiles = new PVSCOMBaseLib.SSPropsCollectionClass();
                 config.GetProfiles(ref sXmlProfiles);
+                DefaultQualityBox.Items.Clear ();
 
                 ((PVSCOMBaseLib.ISSPropsCollection) Profiles).Deserialize(sXmlProfiles);
                 ((PVSCOMBaseLib.ISSPropsCollection) Profiles).GetCount(out iCount);
@@ -301,7 +303,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     VideoFoldersBox.Items.Add (tempVideoFolder);
                 }
             }
-            catch {}
+            catch
+            {
+                SetFailureMessage ();
+                MessageLabel.Text = FOLDERS_FAILURE_MSG;
+            }
         }
 
         private void SaveSettings()
@@ -311,7 +317,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
             try
             {
                 config = new PVSConfigServiceLib.PVSConfigSingletonClass();
-                config.SetProperty("StoreDefault", VideoFoldersBox.SelectedValue);
+                if (VideoFoldersBox.Items.Count > 0)
+                {
+                    config.SetProperty("StoreDefault", VideoFoldersBox.SelectedValue);
+                }
                 config.SetProperty("FileFormatDefault", RecordingFileFormatBox.SelectedValue);
                 if (RecordingFileFormatBox.SelectedValue == "MPEG-2")
                 {

@@ -31,6 +31,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private readonly string FOLDER_NOT_FOUND = "The folder could not be found for editing.";
 		private readonly string FOLDER_EXISTS = "The folder could not be created because it already exists, either as a top level folder or as a recursed subfolder of a top level folder.";
 		private readonly string FOLDER_CANNOT_RECURSE = "The folder could not be created with recursion, because one of its subfolders already exists as a top-level folder.";
+		private readonly string LIST_FAILED = "Could not list the Video Folders.";
 
 		#region labels and controls
 		protected System.Web.UI.WebControls.Panel ListPanel = new Panel();
@@ -67,7 +68,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				if (!IsPostBack)
 					ShowListPanel();				
 			}
-			catch {}
+			catch
+			{
+				SetFailureMessage(LIST_FAILED);
+			}
 		}
 
 		protected void CreateButton_Click(object sender, System.EventArgs e)
@@ -257,6 +261,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch( Exception )
 			{ 
+				SetFailureMessage(LIST_FAILED);
 			}
 		}
 
@@ -287,7 +292,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		// this is necessary because the linkbutton is created dynamically and parsed client-side
 		private string QsEncode( string input )
 		{
-			byte[] encBytes = System.Text.Encoding.ASCII.GetBytes(input);
+			byte[] encBytes = System.Text.Encoding.UTF8.GetBytes(input);
 			return System.Convert.ToBase64String(encBytes);
 		}
 
@@ -416,6 +421,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				currentStore = currentStore.ToLower();
 				
 				// Remove the orignal folder path
+				RalnoVia.BeyondTV.Library.LibraryFolder origFolder = _libraryMgr.GetFolderByFullname( origFullname );
 				_libraryMgr.RemoveFolder( origFullname );								
 				
 				// Now, let's retrieve the other information for our new path...
@@ -423,8 +429,16 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				manageFolders = ManageBox.SelectedValue == "1";								
 
 				
-				// And add (unchanging) new path
-				_libraryMgr.AddFolder( PathText.Text, recurseFolders, manageFolders, txtDescription.Text, false );
+				// And add (unchanging) new path; if it can't be added, put the original folder back
+				try
+				{
+					_libraryMgr.AddFolder( PathText.Text, recurseFolders, manageFolders, txtDescription.Text, false );
+				}
+				catch
+				{
+					_libraryMgr.AddFolder( origFolder.FullName, origFolder.Recurse, origFolder.Managed, origFolder.Description, false );
+					throw;
+				}
 
 				
 				// We should check to see if the path we're updating coincides with the store path, if it does,
@@ -455,16 +469,23 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 		private bool ValidatePath()
 		{
-			DirectoryInfo info = new DirectoryInfo( PathText.Text );
-			
-			if (info.Exists)
-				return true;
-			
-			if (CreateDirCheck.Checked)
+			try
 			{
-				info = Directory.CreateDirectory( PathText.Text );
+				DirectoryInfo info = new DirectoryInfo( PathText.Text );
+				
 				if (info.Exists)
 					return true;
+				
+				if (CreateDirCheck.Checked)
+				{
+					info = Directory.CreateDirectory( PathText.Text );
+					if (info.Exists)
+						return true;
+				}
+			}
+			catch
+			{
+				// a path that can't be read or created as a folder is not valid
 			}
 
 			return false;			

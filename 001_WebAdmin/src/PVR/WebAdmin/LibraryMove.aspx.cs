@@ -40,7 +40,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
         #region  Private
 
-        static private Hashtable results = new Hashtable();
+        static private Hashtable results = Hashtable.Synchronized(new Hashtable());
 
         #endregion
     }
@@ -174,7 +174,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     return;
                 }
                 int folderCount = libraryMgr.Folders.Length;
-                TitleLabel.Text = show.Title;
+                TitleLabel.Text = HttpUtility.HtmlEncode(show.Title);
                 PathLabel.Text = show.FullName;
                 FileInfo file = new FileInfo(show.FullName);
                 FolderLabel.Text = file.DirectoryName;
@@ -196,7 +196,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 ClearMessage();
                 MovePanel.Visible = true;
             }
-            catch { }
+            catch
+            {
+                SetFailureMessage(NOTFOUND_MSG);
+                MovePanel.Visible = false;
+            }
         }
 
         private void SetSuccessMessage(string message)

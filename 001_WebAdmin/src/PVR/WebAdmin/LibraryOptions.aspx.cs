@@ -19,6 +19,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         private readonly string DELETE_FAILED = "An error occured when deleting the show.";
         private readonly string DELETE_SUCCEEDED = "The show has been deleted.";
         private readonly string NOTFOUND_MSG = "The show was not found.  Try hitting back and selecting the show again.";
+        private readonly string LOAD_FAILED = "An error occured when reading the show.";
 
         #endregion
 
@@ -249,7 +250,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     OptionsPanel.Visible = false;
                     return;
                 }
-                TitleLabel.Text = show.DisplayTitle;
+                TitleLabel.Text = HttpUtility.HtmlEncode(show.DisplayTitle);
                 PathLabel.Text = show.FullName;
                 FolderLabel.Text = show.Folder;
 
@@ -315,7 +316,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 ClearMessage();
                 OptionsPanel.Visible = true;
             }
-            catch { }
+            catch
+            {
+                SetFailureMessage(LOAD_FAILED);
+            }
         }
 
 

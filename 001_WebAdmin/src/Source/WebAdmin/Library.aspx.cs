@@ -70,6 +70,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         private readonly string FIX_SUCCEEDED = "The show(s) will be kept until you delete them.";
         private readonly string UNFIX_FAILED = "An error occured when changing show properties.";
         private readonly string UNFIX_SUCCEEDED = "The show(s) will be kept until space is needed.";
+        private readonly string LIST_FAILED = "An error occured when listing the shows.";
 
 		private int _oldCount;
 		private int _currentCount;
@@ -79,6 +80,16 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private static int OldCountByFolder;
 		private static int OldCountSeries;
 		private static int OldCountBySeries;
+		// The lists and counters above are shared by all requests of the page: one request at a time uses them.
+		private static readonly object _listsLock = new object();
+
+		public override void ProcessRequest(HttpContext context)
+		{
+			lock(_listsLock)
+			{
+				base.ProcessRequest(context);
+			}
+		}
 
 		private void LinkButtonAllShows_Click(object sender, System.EventArgs e)
 		{		
@@ -415,7 +426,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			HtmlTableRow TableRow = new HtmlTableRow();
 			TableRow.Attributes.Add("bgcolor", "#00659C");
 			HtmlTableCell TableCell = new HtmlTableCell();
-			TableCell.Controls.Add(new LiteralControl("<font size=\"3\" color=\"#FFFFFF\"><b>" + text + "</b></font>"));
+			TableCell.Controls.Add(new LiteralControl("<font size=\"3\" color=\"#FFFFFF\"><b>" + HttpUtility.HtmlEncode(text) + "</b></font>"));
 			TableCell.Attributes.Add("colspan", colspan.ToString());
 			TableRow.Cells.Add(TableCell);
 			return TableRow;
@@ -548,7 +559,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					row = new HtmlTableRow();
 					// Media Title
 					HtmlTableCell cell = new HtmlTableCell();
-					cell.Controls.Add(new LiteralControl(media.DisplayTitle));
+					cell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(media.DisplayTitle)));
 					cell.Attributes.Add("width", "50%");
 					row.Cells.Add(cell);					
 					// Recording Start and end time
@@ -622,6 +633,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			} 
 			catch
 			{
+				SetFailureMessage(LIST_FAILED);
 			}
 		}
 
@@ -658,7 +670,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					LinkButton linkbutton = new LinkButton();
 					linkbutton.ID = "SeriesButton_" + index.ToString();
 					linkbutton.Command += new System.Web.UI.WebControls.CommandEventHandler(this.LinkButtonSeriesAction_Command);
-					linkbutton.Text = series;
+					linkbutton.Text = HttpUtility.HtmlEncode(series);
 					linkbutton.CommandArgument = index.ToString();
 					_seriesPath.Add(series);
 					Cell.Controls.Add(linkbutton);
@@ -680,7 +692,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 			} 
 			catch
-			{					
+			{
+				SetFailureMessage(LIST_FAILED);
 			}
 		}
 
@@ -717,7 +730,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					LinkButton linkbutton = new LinkButton();
 					linkbutton.ID = "FoldersButton_" + index.ToString();
 					linkbutton.Command += new System.Web.UI.WebControls.CommandEventHandler(this.LinkButtonFoldersAction_Command);
-					linkbutton.Text = folder.NameAndDescription;
+					linkbutton.Text = HttpUtility.HtmlEncode(folder.NameAndDescription);
 					linkbutton.CommandArgument = index.ToString();
 					_folderPath.Add(folder.FullName);
 					Cell.Controls.Add(linkbutton);
@@ -738,7 +751,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				OldCountFolder = index;
 			} 
 			catch
-			{			
+			{
+				SetFailureMessage(LIST_FAILED);
 			}
 		}
 
@@ -769,7 +783,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     DateTime recordingStartTime = media.SortableTime;
 					HtmlTableRow row = new HtmlTableRow();
 					HtmlTableCell cell = new HtmlTableCell();
-					cell.Controls.Add(new LiteralControl(media.DisplayTitle));
+					cell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(media.DisplayTitle)));
 					cell.Attributes.Add("width", "50%");
 					row.Cells.Add(cell);	
 					// Recording Start and end time
@@ -838,7 +852,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				OldCountBySeries = index;
 			} 
 			catch
-			{					
+			{
+				SetFailureMessage(LIST_FAILED);
 			}
 		}
 
@@ -872,7 +887,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					LinkButton linkbutton = new LinkButton();
 					linkbutton.ID = "SubFoldersButton_" + index.ToString();
 					linkbutton.Command += new System.Web.UI.WebControls.CommandEventHandler(this.LinkButtonSubFoldersAction_Command);
-					linkbutton.Text = currentSubFolder.NameAndDescription;
+					linkbutton.Text = HttpUtility.HtmlEncode(currentSubFolder.NameAndDescription);
 					linkbutton.CommandArgument = currentSubFolder.FullName;
 					Cell.Controls.Add(linkbutton);
 					Cell.ColSpan = 5;
@@ -899,7 +914,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                             DateTime recordingStartTime = media.SortableTime;
 							HtmlTableRow row = new HtmlTableRow();
 							HtmlTableCell cell = new HtmlTableCell();
-							cell.Controls.Add(new LiteralControl(media.DisplayTitle));
+							cell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(media.DisplayTitle)));
 							cell.Attributes.Add("width", "50%");
 							row.Cells.Add(cell);	
 							// Recording Start and end time
@@ -967,7 +982,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				}
 			} 
 			catch 
-			{					
+			{
+				SetFailureMessage(LIST_FAILED);
 			}
 			
 		}

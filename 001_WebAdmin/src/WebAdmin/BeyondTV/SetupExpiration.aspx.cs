@@ -21,6 +21,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
             "This type of drive cannot be managed.";
         private readonly string DRIVE_NOT_FOUND =
             "Could not find the selected drive.  Try hitting back and selecting the drive again.";
+        private readonly string LIMITS_NOT_SAVED =
+            "The limits could not be saved.";
 
         private RalnoVia.BeyondTV.Library.ExpirationManagerSingleton _expMgr;
 
@@ -244,12 +246,12 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 if (driveLettersToFolders.Contains(pathRoot))
                 {
                     ArrayList handle = (ArrayList)driveLettersToFolders[pathRoot];
-                    handle.Add(folders);
+                    handle.Add(folder);
                 }
                 else
                 {
                     ArrayList newDrive = new ArrayList();
-                    newDrive.Add(folders);
+                    newDrive.Add(folder);
                     driveLettersToFolders.Add(pathRoot, newDrive);
                 }
             }
@@ -353,6 +355,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             }
             catch
             {
+                SetFailureMessage(DRIVE_NOT_FOUND);
             }
         }
 
@@ -420,6 +423,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
             catch
             {
+                SetFailureMessage(LIMITS_NOT_SAVED);
             }
         }
 
