@@ -40,6 +40,8 @@ namespace BeyondTV.Tests
             Assert.Contains("value=\"8202\"", html);
             Assert.Equal("TRUE", Selected(html, "PortForwarderBox"));
             Assert.Contains("being used internally by Beyond TV", b.Post(Save("HTTPAdminPortText", "8131")));
+            foreach (string port in new[] { "80a", "70000", "" })
+                Assert.Contains("must be a whole number from 1 to 65535", b.Post(Save("HTTPAdminPortText", port)));
             Assert.Equal("8202", Stored("HTTPAdminPort"));
         }
 
@@ -57,6 +59,13 @@ namespace BeyondTV.Tests
             Assert.Contains("value=\"archive-new\"", html);
             Assert.Equal("1", Selected(html, "WebAdminBox"));
             Assert.Equal("1", Selected(html, "StartupInterface"));
+
+            // a folder where the startup shortcut goes: the save fails and says so
+            string shortcut = System.IO.Path.Combine(_site.DataDir, "Startup", "Beyond TV.lnk");
+            System.IO.File.Delete(shortcut);
+            System.IO.Directory.CreateDirectory(shortcut);
+            try { Assert.Contains("were not saved", b.Post(Save("WebAdminBox", "0", "StartupInterface", "1"))); }
+            finally { System.IO.Directory.Delete(shortcut); }
         }
 
         [Fact]
@@ -74,6 +83,11 @@ namespace BeyondTV.Tests
             Assert.Equal("0", Selected(html, "lbRenderer"));
             Assert.Contains("were not saved", b.Post(Save("SkipForwardText", "4x")));
             Assert.Equal("45", Stored("SkipForward"));
+            // no deinterlace mode selected: the save fails and says so
+            Assert.Contains("were not saved", b.Post(Save("SkipForwardText", "45", "DeinterlaceModeBox", null)));
+            // a reset lists the deinterlace modes once
+            html = b.Post(new Dictionary<string, string> { { "ResetButton", "Reset" } });
+            Assert.Single(Regex.Matches(html, ">Software</option>"));
         }
 
         [Fact]
@@ -111,6 +125,16 @@ namespace BeyondTV.Tests
             Assert.Equal("1", Selected(html, "TVStreamingListBox"));
             Assert.Contains("were not saved", b.Post(Save("LiveTVPortText", "80a")));
             Assert.NotEqual("80a", Stored("TVStreamingPort"));
+
+            // recording to Windows Media: the disabled quality box shows the WMV profile, which is not saved as the streaming one
+            _config.SetProperty("FileFormatDefault", "Windows Media");
+            try
+            {
+                b.Get("/SetupStreamingServer.aspx");
+                Assert.Contains("successfully saved", b.Post(Save()));
+                Assert.Equal("0f3a9d14-7c2b-4e8a-b1f0-5d6e7a8b0004", Stored("StreamingProfileDefault"));
+            }
+            finally { _config.SetProperty("FileFormatDefault", "MPEG-2"); }
 
             html = b.Get("/SetupStreamingServer.aspx?mode=SetupStreamingTV");
             Assert.Contains("In order to view streaming TV, it must be enabled below.", html);

@@ -226,7 +226,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				ConfigMgr.SetProperty("TVStreamingPort", this.LiveTVPortText.Text);
 				ConfigMgr.SetProperty("MPEGStreamingEnabled", Convert.ToString(this.TVStreamingListBox.SelectedIndex));
 
-				ConfigMgr.SetProperty("StreamingProfileDefault", this.StreamingQualityBox.SelectedValue);
+				//the quality box shows the wmv profile and is disabled when recording to wmv
+				if (this.StreamingQualityBox.Enabled)
+					ConfigMgr.SetProperty("StreamingProfileDefault", this.StreamingQualityBox.SelectedValue);
 
                 SetSuccessMessage();
 			}

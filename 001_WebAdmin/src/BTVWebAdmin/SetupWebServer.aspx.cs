@@ -18,10 +18,18 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private readonly string SUCCESS_MSG = "The settings have been successfully saved. Beyond TV will have to be re-started for changes to take effect.";
 		private readonly string FAILURE_MSG = "The settings were not saved (see below).";
 		private readonly string PORT_INUSE_MSG = "The selected port number is being used internally by Beyond TV.";
+		private readonly string PORT_INVALID_MSG = "The port number must be a whole number from 1 to 65535.";
+		private readonly string READ_FAILURE_MSG = "The current settings could not be read.";
 
 		protected void HTTPAdminPortText_Validate(object sender, ServerValidateEventArgs e)
 		{
-	    int port = Convert.ToInt32(HTTPAdminPortText.Text);
+	    int port;
+			if (!Int32.TryParse(HTTPAdminPortText.Text, out port) || port < 1 || port > 65535)
+			{
+				HTTPAdminPortTextValidator.Text = PORT_INVALID_MSG;
+				e.IsValid = false;
+				return;
+			}
 
 			switch (port)
       {
@@ -113,6 +121,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				SetFailureMessage();
+				MessageLabel.Text = READ_FAILURE_MSG;
 			}
 		}
 
@@ -177,6 +187,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private void InitializeComponent()
 		{    
 			this.Load += new System.EventHandler(this.Page_Load);
+			this.HTTPAdminPortTextValidator.ValidateEmptyText = true;
 		}
 		#endregion
 	}

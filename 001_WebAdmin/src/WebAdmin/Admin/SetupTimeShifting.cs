@@ -16,6 +16,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         private readonly String FAILURE_MSG = "The settings were not saved (see below).";
         private readonly String DIRFAILURE_MSG = "The Timeshift Buffer location doesn't exist or could not be created. Make sure the location exists and you have permissions to create directories.";
         private readonly String LOWDISKSPACEFAILURE_MSG = "You have insufficient disk space to create a buffer of this size.";
+        private readonly String READFAILURE_MSG = "The current settings could not be read.";
         private const int TSLOWERLIMIT = 64;
         private const int TSUPPERLIMIT = 32768;
 
@@ -85,11 +86,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		{
 			int i = 0;
 
-			// try to convert value to a int
-			i = System.Convert.ToInt32(e.Value);
-
-			// test bounds
-			if (i < TSLOWERLIMIT || i > TSUPPERLIMIT)
+			// try to convert value to a int, and test bounds
+			if (!System.Int32.TryParse(e.Value, out i) || i < TSLOWERLIMIT || i > TSUPPERLIMIT)
 			{
 				e.IsValid = false;
 				return;
@@ -103,8 +101,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			//test if directory exists and if it can be created
 			bool IsValidPath = IsBufferPathValid(e.Value);
 
-			//test if enough disk space is available
-			bool IsDiskSpaceAvailable = IsEnoughDiskSpaceAvailable(e.Value, Convert.ToUInt64(TimeshiftBufferSizeText.Text));
+			//test if enough disk space is available (a size that is not a number is refused by its own validator)
+			ulong MBytes;
+			bool IsDiskSpaceAvailable = !UInt64.TryParse(TimeshiftBufferSizeText.Text, out MBytes) || IsEnoughDiskSpaceAvailable(e.Value, MBytes);
 
 			if (IsValidPath && IsDiskSpaceAvailable)
 			{
@@ -165,6 +164,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				SetFailureMessage(READFAILURE_MSG);
 			}
 		}
 
@@ -218,11 +218,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				DefaultProfileProps.GetProperty("Name", out TSProfileDefault);
 
 				ByteRate = Convert.ToUInt64(AtcaptureSize);
-				ByteRate = (ByteRate * 60) / 8 / (1024 * 1024);
+				ByteRate = (ByteRate * 60) / 8;
 
 				ulong IntBufferSize = Convert.ToUInt64(this.TimeshiftBufferSizeText.Text);
 
-				ulong Time = IntBufferSize / ByteRate;
+				ulong Time = IntBufferSize * 1024 * 1024 / ByteRate;
 				info_str = Time + " minutes at " + TSProfileDefault + " Quality";
 				info = info_str;
 			}

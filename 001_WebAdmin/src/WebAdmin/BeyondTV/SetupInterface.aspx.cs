@@ -190,8 +190,6 @@ namespace RalnoVia.BeyondTV.WebAdmin
             // screensaver return to live tv after idle for X minutes
             try
             {
-                config.GetProperty("ScreenSaver", ref strResult);
-
                 if (0 == ScreenSaverBox.Items.Count)
                 {
                     // initialize the screen saver box on first run
@@ -206,6 +204,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     }
                 }
 
+                config.GetProperty("ScreenSaver", ref strResult);
                 SetSelectedByValue(ScreenSaverBox, strResult);
             }
             catch

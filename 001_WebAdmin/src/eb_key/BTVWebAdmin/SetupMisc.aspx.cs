@@ -30,6 +30,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         private readonly string SUCCESS_RESTART_MSG = "The settings have been successfully saved.  Beyond TV must be restarted for the taskbar menu to update.";
         private readonly string SUCCESS_MSG = "The settings have been successfully saved.";
         private readonly string FAILURE_MSG = "The settings were not saved (see below).";
+        private readonly string READ_FAILURE_MSG = "The current settings could not be read.";
 
         private void Page_Load(object sender, System.EventArgs e) {
             if (!this.IsPostBack) {
@@ -51,6 +52,9 @@ namespace RalnoVia.BeyondTV.WebAdmin {
             if (this.Page.IsValid) {
                 bool loadStartupInterface = SaveSettings();
 
+                if (MessageLabel.Text == FAILURE_MSG)
+                    return; // SaveSettings could not save and has said so
+
                 if (loadStartupInterface)
                     SetSuccessWithRestartMessage();
                 else
@@ -64,7 +68,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         protected void UPnPButton_Click(object Sender, EventArgs e) {
             PVSConfigSingleton config = new PVSConfigSingleton();
 
-            bool startUPnP = bool.Parse(this.ViewState["StartUPnP"].ToString());
+            bool startUPnP = bool.Parse((this.ViewState["StartUPnP"] ?? (System.Diagnostics.Process.GetProcessesByName("BTVUPnPMediaServer").Length == 0)).ToString());
             string installPath = null;
 
             if (startUPnP) {
@@ -135,6 +139,8 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 
             }
             catch {
+                SetFailureMessage();
+                MessageLabel.Text = READ_FAILURE_MSG;
             }
         }
 

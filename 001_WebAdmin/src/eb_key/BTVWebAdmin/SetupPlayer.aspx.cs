@@ -45,7 +45,8 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         protected void SubmitButton_Click(object Sender, EventArgs e) {
             if (this.Page.IsValid) {
                 SaveSettings();
-                SetSuccessMessage();
+                if (MessageLabel.Text != FAILURE_MSG) // SaveSettings could not save and has said so
+                    SetSuccessMessage();
             }
             else
                 SetFailureMessage();
@@ -88,6 +89,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
                                 RegistryKey key = Registry.LocalMachine.OpenSubKey(s2);
                                 if (key == null)
                                     continue;
+                                key.Close();
                             }
                             try
                             {
@@ -149,6 +151,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 
         private void PopulateDeinterlaceMode() {
             try {
+                DeinterlaceModeBox.Items.Clear();
                 for (int i = 0; i < WebAdminHelper.DeinterlaceStrings.Length; i++) {
                     string deinterlaceModeString = WebAdminHelper.DeinterlaceStrings[i];
                     int deinterlaceModeValue = (int) WebAdminHelper.GetDeinterlaceModeFromString (deinterlaceModeString);
