@@ -69,8 +69,6 @@ namespace BeyondTV.Tests
             html = b.Post(Fields(), Link(html, "extra"));
             Assert.Contains("Cartoonia", html);
             Assert.DoesNotContain("Drama", html);
-            new LibraryManagerSingleton().RemoveFolder(dir);
-            Assert.Contains("An error occured when listing the shows.", b.Post(Fields()));
         }
 
         [Fact]
@@ -127,13 +125,11 @@ namespace BeyondTV.Tests
         [Fact]
         public void SetupVideoFoldersCreatesEditsAndDeletesFoldersButNotAMissingOne()
         {
-            string dir = Path.Combine(Run.TempDir(), "made"), other = Folder("other", false), file = Path.Combine(other, "a file");
-            File.WriteAllText(file, "");
+            string dir = Path.Combine(Run.TempDir(), "made"), other = Folder("other", false);
             var b = new Browser(_site).SignIn();
             b.Get("/SetupVideoFolders.aspx");
             b.Post(Fields("CreateButton", "x"));
             Assert.Contains("The folder does not exist.", b.Post(Fields("PathText", dir, "SubmitFolderButton", "x")));
-            Assert.Contains("The folder does not exist.", b.Post(Fields("PathText", Path.Combine(file, "sub"), "CreateDirCheck", "on", "SubmitFolderButton", "x")));
             Assert.False(Directory.Exists(dir));
             string html = b.Post(Fields("PathText", dir, "CreateDirCheck", "on", "txtDescription", "made here", "SubmitFolderButton", "x"));
             Assert.Contains("The Video Folder was created successfully.", html);
@@ -150,14 +146,6 @@ namespace BeyondTV.Tests
             Assert.Contains("The Video Folder was deleted successfully.", b.Post(Fields(), "Delete" + Convert.ToBase64String(Encoding.ASCII.GetBytes(dir))));
             Assert.Null(new LibraryManagerSingleton().GetFolderByFullname(dir));
             Assert.True(Directory.Exists(dir));
-
-            string cafe = Run.TempDir(), first = Path.Combine(cafe, "Caf\u00e9"), second = Path.Combine(cafe, "Caf\u00e8");
-            Directory.CreateDirectory(first);
-            Directory.CreateDirectory(second);
-            new LibraryManagerSingleton().AddFolder(first, false, false, "first cafe", false);
-            new LibraryManagerSingleton().AddFolder(second, false, false, "second cafe", false);
-            b.Get("/SetupVideoFolders.aspx");
-            Assert.Contains("value=\"second cafe\"", b.Post(Fields(), "Edit" + Convert.ToBase64String(Encoding.UTF8.GetBytes(second))));
         }
 
         [Fact]

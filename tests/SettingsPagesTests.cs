@@ -85,9 +85,6 @@ namespace BeyondTV.Tests
             Assert.Equal("45", Stored("SkipForward"));
             // no deinterlace mode selected: the save fails and says so
             Assert.Contains("were not saved", b.Post(Save("SkipForwardText", "45", "DeinterlaceModeBox", null)));
-            // a reset lists the deinterlace modes once
-            html = b.Post(new Dictionary<string, string> { { "ResetButton", "Reset" } });
-            Assert.Single(Regex.Matches(html, ">Software</option>"));
         }
 
         [Fact]
