@@ -133,6 +133,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			if (Page.IsValid)
 			{
 				this.SaveSettings();
+				if (MessageLabel.Text != FAILURE_MSG) // SaveSettings could not save and has said so
+					SetSuccessMessage(SUCCESS_MSG);
 			}
 			else
 			{
