@@ -68,7 +68,9 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         protected void UPnPButton_Click(object Sender, EventArgs e) {
             PVSConfigSingleton config = new PVSConfigSingleton();
 
-            bool startUPnP = bool.Parse((this.ViewState["StartUPnP"] ?? (System.Diagnostics.Process.GetProcessesByName("BTVUPnPMediaServer").Length == 0)).ToString());
+            if (this.ViewState["StartUPnP"] == null)
+                SetUPnPOptionText();
+            bool startUPnP = bool.Parse(this.ViewState["StartUPnP"].ToString());
             string installPath = null;
 
             if (startUPnP) {
