@@ -101,7 +101,7 @@ namespace BTVTaskListProcessorServiceLib
             SaveWindow(w);
         }
 
-        // The window's ends as SSTime props; null while none was set.
+        // The window's ends as SSTime props; midnight to midnight while none was set.
         public void GetTimeConstraint(ref string start, ref string end)
         {
             SSProps w = LoadWindow();
@@ -109,7 +109,19 @@ namespace BTVTaskListProcessorServiceLib
             end = Prop(w, "End");
         }
 
-        static string Prop(SSProps p, string name) { string v = null; try { p.GetProperty(name, out v); } catch (ArgumentException) { } return v; }
+        static string Prop(SSProps p, string name)
+        {
+            string v = null;
+            try { p.GetProperty(name, out v); }
+            catch (ArgumentException)
+            {
+                SSProps midnight = new SSPropsClass();
+                midnight.SetProperty("Hour", "0");
+                midnight.SetProperty("Minute", "0");
+                midnight.Serialize(out v);
+            }
+            return v;
+        }
 
         public void SetTimeConstraint(string start, string end)
         {

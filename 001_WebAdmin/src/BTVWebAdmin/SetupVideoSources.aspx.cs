@@ -39,7 +39,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 						return;
 				}
 				catch
-				{}
+				{
+					throw;
+				}
 		}
 
 		protected void CreateNew_Click(Object sender, CommandEventArgs e)
@@ -272,6 +274,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				throw;
 			}
 			return false;
 		}
@@ -335,6 +338,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				throw;
 			}
 
 		}

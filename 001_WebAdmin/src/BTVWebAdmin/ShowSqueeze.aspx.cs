@@ -18,6 +18,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private readonly string CONSTRAINT_MIDDLE_MSG = " to ";
 		private readonly string CONSTRAINT_START_MSG = "Time constraints: From ";
 		private readonly string EDIT_CONSTRAINT_URL = "/ShowSqueezeConstraints.aspx";
+		private readonly string LOAD_FAILURE_MSG = "The ShowSqueeze jobs could not be read.";
 		private readonly string MANY_TRANSCODING_MSG = " ShowSqueeze jobs in progress.";
 		private readonly string ONE_TRANSCODING_MSG = " ShowSqueeze job in progress.";
 
@@ -86,7 +87,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				BuildTable(batchProcessor);
 			}
 			catch
-			{}
+			{
+				InProgressLabel.Text = LOAD_FAILURE_MSG;
+			}
 		}
 
 		private void BuildTable(BTVTaskListProcessorServiceLib.SSTaskListProcessorSingletonClass batchProcessor)

@@ -123,6 +123,8 @@ SetSelectedByValue(EndTimeBox, Convert.ToString(endTimeOut));
 }
 catch
 {
+SetFailureMessage();
+MessageLabel.Text = LOAD_FAILURE_MSG;
 }
 }
 
@@ -153,6 +155,7 @@ MessageLabel.Text += "<br>" + Server.HtmlEncode(ex.Message);
 
 private readonly string SUCCESS_MSG = "The settings have been successfully saved.";
 private readonly string FAILURE_MSG = "The settings were not saved (see below).";
+private readonly string LOAD_FAILURE_MSG = "The settings could not be loaded.";
 
 private void SetSuccessMessage()
 {

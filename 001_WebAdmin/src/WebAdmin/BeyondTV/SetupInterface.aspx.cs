@@ -215,6 +215,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
         private void SaveSettings()
         {
             PVSConfigSingletonClass config = new PVSConfigSingletonClass();
+            bool saved = true;
             try
             {
                 char[] delimiterChars = {'x'};
@@ -227,6 +228,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting width and height exceptioned.");
+                saved = false;
             }
 
             try
@@ -237,6 +239,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting StartScreen exceptioned.");
+                saved = false;
             }
 
             try
@@ -247,6 +250,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting FSExitOption exceptioned.");
+                saved = false;
             }
 
             try
@@ -257,6 +261,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting EnableMouse exceptioned.");
+                saved = false;
             }
 
             try
@@ -267,6 +272,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting TheaterHUDTimeout exceptioned.");
+                saved = false;
             }
 
             try
@@ -277,6 +283,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting TransparentGuideTimeout exceptioned.");
+                saved = false;
             }
 
             try
@@ -287,9 +294,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 System.Diagnostics.Trace.WriteLine(
                   "SetupInterface.aspx - Setting ScreenSaver exceptioned.");
+                saved = false;
             }
 
-            SuccessPanel.Visible = true;
+            SuccessPanel.Visible = saved;
         }
 
         override protected void OnInit(EventArgs e)

@@ -456,6 +456,9 @@ namespace RalnoVia.BeyondTV
 
         public void CheckClockSynchronization()
         {
+            if (!_allowed)
+                return;  // web calls are off: nothing to check against
+
             long serverTime;
             try
             {

@@ -62,7 +62,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch 
 			{
-				return;
+				throw;
 			}
 		}
 
@@ -124,6 +124,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			}
 			catch
 			{
+				throw;
 			}
 
 		}

@@ -47,7 +47,6 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			// Set decent background color
 			_body.Attributes["bgcolor"] = "#6376D6";
 			this.Controls.AddAt( 0, LoadControl( "controls/WebAdminHeader.ascx" ) );
-			base.OnInit(e);
 
 			//finally close the layout table...
 			_body.Controls.Add( new LiteralControl("</div>") );
