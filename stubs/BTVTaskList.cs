@@ -105,22 +105,20 @@ namespace BTVTaskListProcessorServiceLib
         public void GetTimeConstraint(ref string start, ref string end)
         {
             SSProps w = LoadWindow();
-            start = Prop(w, "Start");
-            end = Prop(w, "End");
+            start = Prop(w, "Start") ?? Midnight();
+            end = Prop(w, "End") ?? Midnight();
         }
 
-        static string Prop(SSProps p, string name)
+        static string Prop(SSProps p, string name) { string v = null; try { p.GetProperty(name, out v); } catch (ArgumentException) { } return v; }
+
+        static string Midnight()
         {
-            string v = null;
-            try { p.GetProperty(name, out v); }
-            catch (ArgumentException)
-            {
-                SSProps midnight = new SSPropsClass();
-                midnight.SetProperty("Hour", "0");
-                midnight.SetProperty("Minute", "0");
-                midnight.Serialize(out v);
-            }
-            return v;
+            SSProps time = new SSPropsClass();
+            time.SetProperty("Hour", "0");
+            time.SetProperty("Minute", "0");
+            string xml;
+            time.Serialize(out xml);
+            return xml;
         }
 
         public void SetTimeConstraint(string start, string end)
