@@ -184,9 +184,9 @@ namespace BeyondTV.Tests
                 _config.GetUnifiedLineup(ref lineup);
                 var channels = new PVSChannelCollection2Class();
                 channels.Deserialize(lineup);
-                SSProps last = null;
-                channels.ItemByIndex(1, ref last);
-                last.GetProperty("UniqueChannelID", out string id);
+                SSProps second = null;
+                channels.ItemByIndex(1, ref second);
+                second.GetProperty("UniqueChannelID", out string id);
 
                 var b = new Browser(_site).SignIn();
                 string session = Regex.Match(b.Get("/LiveTV.aspx"), "value=\"([^\"]+)\" name=\"SessionGuidBox\"").Groups[1].Value;
