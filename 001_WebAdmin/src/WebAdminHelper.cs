@@ -202,7 +202,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		/// <returns></returns>
 		public static uint GetMinutesFromULong( System.UInt64 ul)
 		{
-			System.UInt64 ui64 = (System.UInt64) ( ul / 10);
+			System.UInt64 ui64 = ul / 10;
 			ui64 /= 1000;
 			ui64 /= 1000;
 			ui64 /= 60;
