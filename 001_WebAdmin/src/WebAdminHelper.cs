@@ -355,7 +355,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		/// <param name="info"></param>
 		public static void getQualityInfo(string qualityName, out string info)
 		{
-			string iString;
+			string sBitrate;
 			System.UInt64 iBitrate;
 
 			try
@@ -377,8 +377,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				sss_props.ItemByProperty("Guid", qualityName, out prof);
 
-				prof.GetProperty("VideoBitrate", out iString);
-				iBitrate = Convert.ToUInt64( iString);
+				prof.GetProperty("VideoBitrate", out sBitrate);
+				iBitrate = Convert.ToUInt64( sBitrate);
 
 				//Bits per second * 60 secs * 60 mins / 8 bits to a byte / 1048576 bytes in a MBytes.
 				System.UInt64 mbPerHour = iBitrate * 60 * 60 / 8 / 1048576;
@@ -481,8 +481,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				StartTime = DateTime.FromFileTime( Convert.ToInt64( buffer));
 
 				recording.GetProperty("TargetDuration", ref buffer);
-				System.Int64 stopWatch = Convert.ToInt64(buffer)/10000000;
-				System.Int64 minutes = stopWatch / 60;
+				System.Int64 seconds = Convert.ToInt64(buffer)/10000000;
+				System.Int64 minutes = seconds / 60;
 				EndTime = StartTime.AddMinutes((int)minutes);
 			}
 			catch
