@@ -283,7 +283,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     if (count > 0) 
 					{
 						_messageText = "Currently Recording: ";
-                        ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, ref activeRecording);
+                        rcolcoll.ItemByIndex(0, ref activeRecording);
 						activeRecording.GetProperty("DisplayTitle", ref propValue);
 						_currentStatus = propValue;
 						activeRecording.GetProperty("Channel", ref propValue);
@@ -301,7 +301,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                         _messageText = "What's up: ";
                         if (count > 0)
                         {
-                            ((PVSSchedulerLib.ISSRecordingCollection)rcolcoll).ItemByIndex(0, ref upcomingRecording);
+                            rcolcoll.ItemByIndex(0, ref upcomingRecording);
                             upcomingRecording.GetProperty("DisplayTitle", ref propValue);
                             _currentStatus = propValue;
                             upcomingRecording.GetProperty("Channel", ref propValue);
