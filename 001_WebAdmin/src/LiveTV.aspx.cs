@@ -181,11 +181,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 _channels.ItemByIndex(i, ref channelProps);
                 string id;
-                ((PVSCOMBaseLib.ISSProps)channelProps).GetProperty("UniqueChannelID", out id);
+                channelProps.GetProperty("UniqueChannelID", out id);
                 string callSign;
-                ((PVSCOMBaseLib.ISSProps)channelProps).GetProperty("StationCallsign", out callSign);
+                channelProps.GetProperty("StationCallsign", out callSign);
                 string guideID;
-                ((PVSCOMBaseLib.ISSProps)channelProps).GetProperty("TMSChannel", out guideID);
+                channelProps.GetProperty("TMSChannel", out guideID);
                 guideID += " - ";
                 guideID += callSign;
                 ChannelList.Items.Add(new ListItem(guideID, id));
