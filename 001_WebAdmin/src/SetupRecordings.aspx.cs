@@ -14,9 +14,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 {
 	public class SetupRecordings : WebAdminBasePage
 	{
-		protected System.Web.UI.WebControls.Label		MessageLabel	= (System.Web.UI.WebControls.Label)new System.Web.UI.WebControls.Label();
-		protected System.Web.UI.WebControls.Panel		MessagePanel	= (System.Web.UI.WebControls.Panel)new System.Web.UI.WebControls.Panel();
-		protected System.Web.UI.WebControls.Button		CreateButton	= (System.Web.UI.WebControls.Button)new System.Web.UI.WebControls.Button();
+		protected System.Web.UI.WebControls.Label		MessageLabel	= new System.Web.UI.WebControls.Label();
+		protected System.Web.UI.WebControls.Panel		MessagePanel	= new System.Web.UI.WebControls.Panel();
+		protected System.Web.UI.WebControls.Button		CreateButton	= new System.Web.UI.WebControls.Button();
 
 		protected System.Web.UI.HtmlControls.HtmlTable		ItemTable;
 		protected System.Web.UI.WebControls.LinkButton		LinkButtonRecordingManager;
