@@ -15,18 +15,18 @@ namespace RalnoVia.BeyondTV.WebAdmin
 	{
 		protected System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator1;
 		protected System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator2;
-		protected System.Web.UI.HtmlControls.HtmlAnchor	ChangeExistingPasswordAnchor	= (System.Web.UI.HtmlControls.HtmlAnchor)new System.Web.UI.HtmlControls.HtmlAnchor();
-		protected System.Web.UI.WebControls.Panel		ChangePasswordPanel				= (System.Web.UI.WebControls.Panel)new System.Web.UI.WebControls.Panel();
-		protected System.Web.UI.WebControls.TextBox		ConfirmNewPasswordText			= (System.Web.UI.WebControls.TextBox)new System.Web.UI.WebControls.TextBox();
-		protected System.Web.UI.WebControls.TextBox		ConfirmChangeNewPasswordText	= (System.Web.UI.WebControls.TextBox)new System.Web.UI.WebControls.TextBox();
-		protected System.Web.UI.WebControls.TextBox		CurrentPasswordText				= (System.Web.UI.WebControls.TextBox)new System.Web.UI.WebControls.TextBox();
-		protected System.Web.UI.WebControls.Label		MessageLabel					= (System.Web.UI.WebControls.Label)new System.Web.UI.WebControls.Label();
-		protected System.Web.UI.WebControls.Panel		MessagePanel					= (System.Web.UI.WebControls.Panel)new System.Web.UI.WebControls.Panel();
-		protected System.Web.UI.WebControls.TextBox		NewPasswordText					= (System.Web.UI.WebControls.TextBox)new System.Web.UI.WebControls.TextBox();
-		protected System.Web.UI.WebControls.TextBox		NewChangePasswordText			= (System.Web.UI.WebControls.TextBox)new System.Web.UI.WebControls.TextBox();
-		protected System.Web.UI.WebControls.Panel		PasswordPanel					= (System.Web.UI.WebControls.Panel)new System.Web.UI.WebControls.Panel();
-		protected System.Web.UI.WebControls.ListBox		SecurityBox						= (System.Web.UI.WebControls.ListBox)new System.Web.UI.WebControls.ListBox();
-		protected System.Web.UI.WebControls.Button		SubmitButton					= (System.Web.UI.WebControls.Button)new System.Web.UI.WebControls.Button();
+		protected System.Web.UI.HtmlControls.HtmlAnchor	ChangeExistingPasswordAnchor	= new System.Web.UI.HtmlControls.HtmlAnchor();
+		protected System.Web.UI.WebControls.Panel		ChangePasswordPanel				= new System.Web.UI.WebControls.Panel();
+		protected System.Web.UI.WebControls.TextBox		ConfirmNewPasswordText			= new System.Web.UI.WebControls.TextBox();
+		protected System.Web.UI.WebControls.TextBox		ConfirmChangeNewPasswordText	= new System.Web.UI.WebControls.TextBox();
+		protected System.Web.UI.WebControls.TextBox		CurrentPasswordText				= new System.Web.UI.WebControls.TextBox();
+		protected System.Web.UI.WebControls.Label		MessageLabel					= new System.Web.UI.WebControls.Label();
+		protected System.Web.UI.WebControls.Panel		MessagePanel					= new System.Web.UI.WebControls.Panel();
+		protected System.Web.UI.WebControls.TextBox		NewPasswordText					= new System.Web.UI.WebControls.TextBox();
+		protected System.Web.UI.WebControls.TextBox		NewChangePasswordText			= new System.Web.UI.WebControls.TextBox();
+		protected System.Web.UI.WebControls.Panel		PasswordPanel					= new System.Web.UI.WebControls.Panel();
+		protected System.Web.UI.WebControls.ListBox		SecurityBox						= new System.Web.UI.WebControls.ListBox();
+		protected System.Web.UI.WebControls.Button		SubmitButton					= new System.Web.UI.WebControls.Button();
 	
 		private readonly string INCORRECT_CURRENT_PASSWORD					= "Please confirm you have correctly typed in your current password.";
 		private readonly string PASSWORD_BADLENGTH							= "Invalid password. Please select a password at least 4 but no more than 15 characters in length.";
