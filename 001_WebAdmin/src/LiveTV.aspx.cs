@@ -155,7 +155,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
             
             catch (Exception ex)
             {
-				if (ex.GetType() == ((new System.NotSupportedException()).GetType()))
+				if (ex.GetType() == typeof(System.NotSupportedException))
 				{
 					Response.Redirect("/SetupStreamingServer.aspx?mode=SetupStreamingTV");
 					return;
