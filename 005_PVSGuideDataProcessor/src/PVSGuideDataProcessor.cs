@@ -565,7 +565,7 @@ namespace RalnoVia.BeyondTV
                     {
                         try
                         {
-                            WriteProgramRecord(writer, (PVSProgramRecord)record, bDiffUpdate);
+                            WriteProgramRecord(writer, record, bDiffUpdate);
 
                         }
                         catch (Exception xcpt)
@@ -715,7 +715,7 @@ namespace RalnoVia.BeyondTV
                     {
                         try
                         {
-                            WriteDiffEpisodeRecord(writer, (PVSDiffRecord)record);
+                            WriteDiffEpisodeRecord(writer, record);
 
                         }
                         catch (Exception xcpt)
