@@ -180,7 +180,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         {
             System.Text.StringBuilder path =
                              new System.Text.StringBuilder(300);
-            SHGetFolderPath(IntPtr.Zero, 0x0018, IntPtr.Zero, 0, path);
+            SHGetFolderPath(IntPtr.Zero, (int)CSIDL.CSIDL_COMMON_STARTUP, IntPtr.Zero, 0, path);
             string startupFolder = path.ToString();
             startupFolder += "\\Beyond TV.lnk";
             System.IO.FileInfo f = new System.IO.FileInfo (startupFolder);
@@ -208,7 +208,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         {
             System.Text.StringBuilder path =
                              new System.Text.StringBuilder(300);
-            SHGetFolderPath(IntPtr.Zero, 0x0018, IntPtr.Zero, 0, path);
+            SHGetFolderPath(IntPtr.Zero, (int)CSIDL.CSIDL_COMMON_STARTUP, IntPtr.Zero, 0, path);
             string startupFolder = path.ToString();
             startupFolder += "\\Beyond TV.lnk";
             PVSCOMBaseLib.ISSShortcutCreator factory = new SSShortcutCreatorClass();
