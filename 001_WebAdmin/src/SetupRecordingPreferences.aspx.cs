@@ -233,19 +233,19 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 config.GetProfiles(ref sXmlProfiles);
                 DefaultQualityBox.Items.Clear ();
 
-                ((PVSCOMBaseLib.ISSPropsCollection) Profiles).Deserialize(sXmlProfiles);
-                ((PVSCOMBaseLib.ISSPropsCollection) Profiles).GetCount(out iCount);
+                Profiles.Deserialize(sXmlProfiles);
+                Profiles.GetCount(out iCount);
 
                 for(uint id = 0; id < iCount; ++id)
                 {
                     string profileName;
 
-                    ((PVSCOMBaseLib.ISSPropsCollection) Profiles).ItemByIndex(id, out profile);            
-                    ((PVSCOMBaseLib.ISSProps) profile).GetProperty("Name", out profileName);
+                    Profiles.ItemByIndex(id, out profile);            
+                    profile.GetProperty("Name", out profileName);
                     string guid;
-                    ((PVSCOMBaseLib.ISSProps) profile).GetProperty("Guid", out guid);
+                    profile.GetProperty("Guid", out guid);
                     string type;
-                    ((PVSCOMBaseLib.ISSProps) profile).GetProperty("Type", out type);
+                    profile.GetProperty("Type", out type);
                     ListItem tempProfile;
                     if (FileFormat == "Windows Media")
                     {
