@@ -50,12 +50,12 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 
         protected void SubmitButton_Click(object Sender, EventArgs e) {
             if (this.Page.IsValid) {
-                bool loadStartupInterface = SaveSettings();
+                bool needsRestart = SaveSettings();
 
                 if (MessageLabel.Text == FAILURE_MSG)
                     return; // SaveSettings could not save and has said so
 
-                if (loadStartupInterface)
+                if (needsRestart)
                     SetSuccessWithRestartMessage();
                 else
                     SetSuccessMessage();
@@ -149,7 +149,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
         /// <returns>true if Beyond TV should be restarted.</returns>
         private bool SaveSettings() 
         {
-            bool loadStartupInterface = false;
+            bool needsRestart = false;
             String path = null, webAdminOptionOld=null;
          
             try {
@@ -159,7 +159,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
                 String webAdminOptionNew = System.Convert.ToString(WebAdminBox.SelectedIndex);
 
                 config.SetProperty("WebAdminOption", webAdminOptionNew);
-                loadStartupInterface  = webAdminOptionNew != webAdminOptionOld;
+                needsRestart  = webAdminOptionNew != webAdminOptionOld;
 
                 config.SetProperty("Log", System.Convert.ToString(LogToFileBox.SelectedIndex));
                 config.SetProperty("Command", ArchiveCommandText.Text);
@@ -173,7 +173,7 @@ namespace RalnoVia.BeyondTV.WebAdmin {
                 SetFailureMessage();
             }
 
-            return loadStartupInterface;
+            return needsRestart;
         }
 
         private void SaveStartupInterface(string installPath)
