@@ -481,8 +481,8 @@ namespace RalnoVia.BeyondTV
 
                         if (hashProgramsBySeriesKey.Contains(record.sTitle))
                         {
-                            ArrayList o = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
-                            o.Add(record);
+                            ArrayList arrayRecords = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
+                            arrayRecords.Add(record);
                         }
                         else
                         {
@@ -630,8 +630,8 @@ namespace RalnoVia.BeyondTV
 
                         if (hashProgramsBySeriesKey.Contains(record.sTitle))
                         {
-                            ArrayList o = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
-                            o.Add(record);
+                            ArrayList arrayRecords = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
+                            arrayRecords.Add(record);
                         }
                         else
                         {
