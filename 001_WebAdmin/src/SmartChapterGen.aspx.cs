@@ -60,7 +60,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			try
 			{
 				lms = ( LibraryManagerSingleton )Activator.GetObject( typeof( LibraryManagerSingleton ), "http://localhost:8131/LibraryManagerRemote.soap" );
-				show = ( PVSMedia ) lms.GetItemByFullname( sFullname );
+				show = lms.GetItemByFullname( sFullname );
 				TitleLabel.Text = HttpUtility.HtmlEncode(show.Title);
 				PathLabel.Text = HttpUtility.HtmlEncode(show.FullName);
 				VideoFolderLabel.Text = HttpUtility.HtmlEncode(show.Folder);
