@@ -365,16 +365,16 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			uint numItems = 0;
 
 			SSRecordingCollection recordings = new SSRecordingCollectionClass();
-			((ISSRecordingCollection)recordings).Deserialize(activeRecordingData);
-			((ISSRecordingCollection)recordings).GetCount(ref numItems);
+			recordings.Deserialize(activeRecordingData);
+			recordings.GetCount(ref numItems);
 			if( numItems > 0 )
 				return true;
 
 			tvMgr.GetSessions(ref sessionData);
 
 			SSPropsCollection sessions = new SSPropsCollectionClass();
-			((ISSPropsCollection)sessions).Deserialize(sessionData);
-			((ISSPropsCollection)sessions).GetCount(out numItems);
+			sessions.Deserialize(sessionData);
+			sessions.GetCount(out numItems);
 			if( numItems > 0 )
 				return true;
 
