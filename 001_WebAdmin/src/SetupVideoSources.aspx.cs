@@ -105,21 +105,21 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			{
 				if (i == index-1)
 				{
-					SSProps test;
-					devices.ItemByIndex(i+1, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i+1, out device);
+					UpdatedDevices.Insert(device);
 				}
 				else if( i == index )
 				{
-					SSProps test;
-					devices.ItemByIndex(i-1, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i-1, out device);
+					UpdatedDevices.Insert(device);
 				}
 				else
 				{
-					SSProps test;
-					devices.ItemByIndex(i, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i, out device);
+					UpdatedDevices.Insert(device);
 				}
 			}
 
@@ -154,21 +154,21 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			{
 				if (i == index)
 				{
-					SSProps test;
-					devices.ItemByIndex(i+1, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i+1, out device);
+					UpdatedDevices.Insert(device);
 				}
 				else if( i == index+1 )
 				{
-					SSProps test;
-					devices.ItemByIndex(i-1, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i-1, out device);
+					UpdatedDevices.Insert(device);
 				}
 				else
 				{
-					SSProps test;
-					devices.ItemByIndex(i, out test);
-					UpdatedDevices.Insert(test);
+					SSProps device;
+					devices.ItemByIndex(i, out device);
+					UpdatedDevices.Insert(device);
 				}
 			}
 
@@ -202,14 +202,14 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 			for (uint i=0; i<count; i++)
 			{
-				SSProps test;
-				devices.ItemByIndex(i, out test);
+				SSProps device;
+				devices.ItemByIndex(i, out device);
 				if (i == index)
 				{
 					string isEnabled;
 					try
 					{
-						test.GetProperty("Enabled", out isEnabled);
+						device.GetProperty("Enabled", out isEnabled);
 					}
 					catch
 					{
@@ -221,10 +221,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					}
 					else
 						isEnabled = "False";
-					test.SetProperty("Enabled", isEnabled);
+					device.SetProperty("Enabled", isEnabled);
 				}
 
-				UpdatedDevices.Insert(test);
+				UpdatedDevices.Insert(device);
 			}
 
 			string updatedDeviceData;
@@ -248,15 +248,15 @@ namespace RalnoVia.BeyondTV.WebAdmin
 					if( guid == null )
 						return false;
 					
-					PVSConfigSingletonClass test = new PVSConfigSingletonClass();
-					test.GetDevices(ref publicDeviceData);
+					PVSConfigSingletonClass pvsConfig = new PVSConfigSingletonClass();
+					pvsConfig.GetDevices(ref publicDeviceData);
 
 					SSPropsCollection devices = new SSPropsCollectionClass();
 					devices.Deserialize(publicDeviceData);
 					devices.DeleteByProperty("Guid", guid);
 					devices.Serialize(out publicDeviceData);
-					test.SetDevices(publicDeviceData);
-					test.SetProperty("ApplySourceChangesNeeded", bool.TrueString);
+					pvsConfig.SetDevices(publicDeviceData);
+					pvsConfig.SetProperty("ApplySourceChangesNeeded", bool.TrueString);
 
 					ApplyChanges_Click(this, null);
 
@@ -264,8 +264,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
 				}
 				else if( mode == "applyChanges" )
 				{
-					PVSConfigSingletonClass test = new PVSConfigSingletonClass();
-					test.SetProperty("ApplySourceChangesNeeded", bool.TrueString);
+					PVSConfigSingletonClass pvsConfig = new PVSConfigSingletonClass();
+					pvsConfig.SetProperty("ApplySourceChangesNeeded", bool.TrueString);
 
 					ApplyChanges_Click(this, null);
 
