@@ -449,7 +449,7 @@ namespace RalnoVia.BeyondTV
             reader.XmlResolver = null;
 
             // Parse the file and transform the data
-            Hashtable hashProgramsBySeriesKey = new Hashtable();
+            Hashtable hashProgramsByTitle = new Hashtable();
 
             reader.WhitespaceHandling = WhitespaceHandling.None;
 
@@ -479,16 +479,16 @@ namespace RalnoVia.BeyondTV
                             record.sDiffAction = reader.ReadElementString();
                         }
 
-                        if (hashProgramsBySeriesKey.Contains(record.sTitle))
+                        if (hashProgramsByTitle.Contains(record.sTitle))
                         {
-                            ArrayList arrayRecords = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
+                            ArrayList arrayRecords = (ArrayList)hashProgramsByTitle[record.sTitle];
                             arrayRecords.Add(record);
                         }
                         else
                         {
                             ArrayList arrayRecords = new ArrayList();
                             arrayRecords.Add(record);
-                            hashProgramsBySeriesKey.Add(record.sTitle, arrayRecords);
+                            hashProgramsByTitle.Add(record.sTitle, arrayRecords);
                         }
                     }
                 }
@@ -503,7 +503,7 @@ namespace RalnoVia.BeyondTV
             // we create a hashtable of all of the different genres, with a count of # of times that genre occurs for
             // the show. Then we patch the empty genres with the genre that has the highest count
 
-            foreach (ArrayList arrayPrograms in hashProgramsBySeriesKey.Values)
+            foreach (ArrayList arrayPrograms in hashProgramsByTitle.Values)
             {
                 try
                 {
@@ -557,7 +557,7 @@ namespace RalnoVia.BeyondTV
             writer.Indentation = 4;
             writer.WriteStartElement("ss-programrecords");
 
-            foreach (ArrayList arrayPrograms in hashProgramsBySeriesKey.Values)
+            foreach (ArrayList arrayPrograms in hashProgramsByTitle.Values)
             {
                 try
                 {
@@ -592,7 +592,7 @@ namespace RalnoVia.BeyondTV
             reader.XmlResolver = null;
 
             // Parse the file and transform the data
-            Hashtable hashProgramsBySeriesKey = new Hashtable();
+            Hashtable hashProgramsByTitle = new Hashtable();
 
             reader.WhitespaceHandling = WhitespaceHandling.None;
 
@@ -628,16 +628,16 @@ namespace RalnoVia.BeyondTV
                         record.sMovieYear = reader.ReadElementString();
                         record.sDiffAction = reader.ReadElementString();
 
-                        if (hashProgramsBySeriesKey.Contains(record.sTitle))
+                        if (hashProgramsByTitle.Contains(record.sTitle))
                         {
-                            ArrayList arrayRecords = (ArrayList)hashProgramsBySeriesKey[record.sTitle];
+                            ArrayList arrayRecords = (ArrayList)hashProgramsByTitle[record.sTitle];
                             arrayRecords.Add(record);
                         }
                         else
                         {
                             ArrayList arrayRecords = new ArrayList();
                             arrayRecords.Add(record);
-                            hashProgramsBySeriesKey.Add(record.sTitle, arrayRecords);
+                            hashProgramsByTitle.Add(record.sTitle, arrayRecords);
                         }
                     }
                 }
@@ -652,7 +652,7 @@ namespace RalnoVia.BeyondTV
             // we create a hashtable of all of the different genres, with a count of # of times that genre occurs for
             // the show. Then we patch the empty genres with the genre that has the highest count
 
-            foreach (ArrayList arrayPrograms in hashProgramsBySeriesKey.Values)
+            foreach (ArrayList arrayPrograms in hashProgramsByTitle.Values)
             {
                 try
                 {
@@ -707,7 +707,7 @@ namespace RalnoVia.BeyondTV
             writer.Indentation = 4;
             writer.WriteStartElement("ss-schedulerecords");
 
-            foreach (ArrayList arrayPrograms in hashProgramsBySeriesKey.Values)
+            foreach (ArrayList arrayPrograms in hashProgramsByTitle.Values)
             {
                 try
                 {
