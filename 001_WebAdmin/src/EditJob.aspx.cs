@@ -709,10 +709,10 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 			for (uint k = 0; k < totalChannels; k++)
 			{
-				string uniqueId, station, hide;
+				string uniqueId, station, display;
 				_lineup.ItemByIndex(k, ref channel);
-				channel.GetProperty("Display", out hide);
-				if (hide == "TRUE")
+				channel.GetProperty("Display", out display);
+				if (display == "TRUE")
 				{
 					string tmsChannel;
 					channel.GetProperty("TMSChannel", out tmsChannel);
