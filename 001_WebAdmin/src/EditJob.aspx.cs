@@ -1121,9 +1121,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		{
 			String tempValue = null;
 			String manualRepeat = null;
-			int tempValue2;
-			long tempValue4 = 0;
-			long tempValue5 = 0;
+			int hour;
+			long lengthHours = 0;
+			long lengthMinutes = 0;
 
 			try
 			{
@@ -1148,26 +1148,26 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				// Set Time
 				job.GetProperty("TimeParameterHour", ref tempValue);
-				tempValue2 = Convert.ToInt32(tempValue);
-				if (tempValue2 == 0)
+				hour = Convert.ToInt32(tempValue);
+				if (hour == 0)
 				{
 					this.SetSelectedByValue(TimeHourBox, "12");
 					this.SetSelectedByValue(TimeDayBox, "AM");
 				}
-				else if (tempValue2 == 12)
+				else if (hour == 12)
 				{
 					this.SetSelectedByValue(TimeHourBox, "12");					
 					this.SetSelectedByValue(TimeDayBox, "PM");
 				}
-				else if (tempValue2 > 12)
+				else if (hour > 12)
 				{
-					tempValue2 = (tempValue2 - 12);						
-					this.SetSelectedByValue(TimeHourBox, tempValue2.ToString());
+					hour = (hour - 12);						
+					this.SetSelectedByValue(TimeHourBox, hour.ToString());
 					this.SetSelectedByValue(TimeDayBox, "PM");								
 				}
 				else
 				{
-					this.SetSelectedByValue(TimeHourBox, tempValue2.ToString());
+					this.SetSelectedByValue(TimeHourBox, hour.ToString());
 					this.SetSelectedByValue(TimeDayBox, "AM");
 				}
 				
@@ -1176,9 +1176,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				// Set Length
 				job.GetProperty("Duration", ref tempValue);
-				this.ConvertToHoursAndMinutes (Convert.ToInt64(tempValue), ref tempValue4, ref tempValue5);
-				this.SetSelectedByValue(LengthHourBox, tempValue4.ToString());
-				this.SetSelectedByValue(LengthMinuteBox, tempValue5.ToString());
+				this.ConvertToHoursAndMinutes (Convert.ToInt64(tempValue), ref lengthHours, ref lengthMinutes);
+				this.SetSelectedByValue(LengthHourBox, lengthHours.ToString());
+				this.SetSelectedByValue(LengthMinuteBox, lengthMinutes.ToString());
 
 				if (manualRepeat == "Daily" || manualRepeat == "Weekdays")
 				{
