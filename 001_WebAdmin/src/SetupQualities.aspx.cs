@@ -61,7 +61,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 _config = new PVSConfigServiceLib.PVSConfigSingletonClass();
                 _config.GetProfiles(ref sXmlProfiles);
                 _profiles = new PVSCOMBaseLib.SSPropsCollectionClass();
-                ((PVSCOMBaseLib.ISSPropsCollection) _profiles).Deserialize(sXmlProfiles);
+                _profiles.Deserialize(sXmlProfiles);
             }
             catch {}
         }
@@ -73,9 +73,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 if (guid != null)
                 {
-                    ((PVSCOMBaseLib.ISSPropsCollection)_profiles).DeleteByProperty("Guid", guid);
+                    _profiles.DeleteByProperty("Guid", guid);
                     string sNewProfiles;
-                    ((PVSCOMBaseLib.ISSPropsCollection)_profiles).Serialize(out sNewProfiles);
+                    _profiles.Serialize(out sNewProfiles);
                     this._config.SetProfiles(sNewProfiles, 1);
                 }
             }
@@ -216,13 +216,13 @@ namespace RalnoVia.BeyondTV.WebAdmin
             SSProps tempProps;
             uint iCount;
             string profileType;
-            ((PVSCOMBaseLib.ISSPropsCollection)_profiles).GetCount(out iCount);
+            _profiles.GetCount(out iCount);
             for (uint i = 0; i < iCount; ++i)
             {
                 try
                 {
-                    ((PVSCOMBaseLib.ISSPropsCollection)_profiles).ItemByIndex(i, out tempProps);
-                    ((PVSCOMBaseLib.ISSProps)tempProps).GetProperty("Type", out profileType);
+                    _profiles.ItemByIndex(i, out tempProps);
+                    tempProps.GetProperty("Type", out profileType);
                     if (profileType == "QUALITY_TYPE_MPEG")
                     {
                         _MPEG2Profiles.Add(tempProps);
@@ -280,28 +280,28 @@ namespace RalnoVia.BeyondTV.WebAdmin
             {
                 uint iBitRate;
                 string sType, sTemp;
-                ((PVSCOMBaseLib.ISSProps)profile).GetProperty("Name", out sTemp);// trap for profile by bag deserialization error
-                ((PVSCOMBaseLib.ISSProps)profile).GetProperty("Type", out sType);
+                profile.GetProperty("Name", out sTemp);// trap for profile by bag deserialization error
+                profile.GetProperty("Type", out sType);
                 iBitRate = 0;
                 if (sType == "QUALITY_TYPE_DIVX")
                 {
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("AudioBitrate", out sTemp);
+                    profile.GetProperty("AudioBitrate", out sTemp);
                     iBitRate += Convert.ToUInt32 (sTemp, 10);
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("VideoBitrate", out sTemp);
+                    profile.GetProperty("VideoBitrate", out sTemp);
                     iBitRate += Convert.ToUInt32 (sTemp);
                 }
                 else if (sType == "QUALITY_TYPE_MPEG")
                 {
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("AudioBitrate", out sTemp);
+                    profile.GetProperty("AudioBitrate", out sTemp);
                     iBitRate = Convert.ToUInt32 (sTemp, 10);
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("VBREnabled", out sTemp);
+                    profile.GetProperty("VBREnabled", out sTemp);
                     if (sTemp == "FALSE")
                     {
-                        ((PVSCOMBaseLib.ISSProps)profile).GetProperty("VideoBitrate", out sTemp);
+                        profile.GetProperty("VideoBitrate", out sTemp);
                     } 
                     else
                     {
-                        ((PVSCOMBaseLib.ISSProps)profile).GetProperty("BaseBitrate", out sTemp);
+                        profile.GetProperty("BaseBitrate", out sTemp);
                         iBitRate += Convert.ToUInt32 (sTemp, 10);
                         return iBitRate.ToString ();
                     }
@@ -309,9 +309,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 }
                 else if (sType == "QUALITY_TYPE_STREAMING")
                 {
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("AudioBitrate", out sTemp);
+                    profile.GetProperty("AudioBitrate", out sTemp);
                     iBitRate = Convert.ToUInt32 (sTemp, 10);
-                    ((PVSCOMBaseLib.ISSProps)profile).GetProperty("VideoBitrate", out sTemp);
+                    profile.GetProperty("VideoBitrate", out sTemp);
                     iBitRate += Convert.ToUInt32 (sTemp, 10);
                 }
                 return iBitRate.ToString();
@@ -335,9 +335,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 			string sGUID; 
             string type;
 
-            ((PVSCOMBaseLib.ISSProps)profile).GetProperty("Type", out type);
-            ((PVSCOMBaseLib.ISSProps)profile).GetProperty("Name", out sProfileName);
-            ((PVSCOMBaseLib.ISSProps)profile).GetProperty("Guid", out sGUID);
+            profile.GetProperty("Type", out type);
+            profile.GetProperty("Name", out sProfileName);
+            profile.GetProperty("Guid", out sGUID);
 
 			HtmlTableCell BitrateCell = new HtmlTableCell();
             BitrateCell.Attributes.Add ("width", "120");
