@@ -134,9 +134,9 @@ namespace SQLiteNET
 		public delegate void __Delegate_OnNewRow(int RowCount,DataRow CurrentRow); public event __Delegate_OnNewRow OnNewRow;
 
         [MethodImpl(MethodImplOptions.Synchronized)]
-        protected void raise_OnNewRow(int i1,DataRow i2)
+        protected void raise_OnNewRow(int RowCount,DataRow CurrentRow)
         {
-            if ( OnNewRow != null ) OnNewRow( i1, i2);
+            if ( OnNewRow != null ) OnNewRow( RowCount, CurrentRow);
         }
 		
 		public void CallNewRow(int RowCount,DataRow CurrentRow) { raise_OnNewRow(RowCount,CurrentRow); }
