@@ -195,10 +195,9 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
         private void SetTimeshiftSettingsLabel(out string info)
         {
-            string AtcaptureSize;
+            string VideoBitrate;
 			ulong ByteRate;
 
-			string info_str = default(string);
 			string ProfilesInXML = default(string);
 			string TSProfileDefault = default(string);
 
@@ -214,17 +213,16 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 				PVSCOMBaseLib.SSProps DefaultProfileProps;
 				PropsColl.ItemByProperty("Guid", TSProfileDefault, out DefaultProfileProps);
-				DefaultProfileProps.GetProperty("VideoBitrate", out AtcaptureSize);
+				DefaultProfileProps.GetProperty("VideoBitrate", out VideoBitrate);
 				DefaultProfileProps.GetProperty("Name", out TSProfileDefault);
 
-				ByteRate = Convert.ToUInt64(AtcaptureSize);
+				ByteRate = Convert.ToUInt64(VideoBitrate);
 				ByteRate = (ByteRate * 60) / 8;
 
 				ulong IntBufferSize = Convert.ToUInt64(this.TimeshiftBufferSizeText.Text);
 
 				ulong Time = IntBufferSize * 1024 * 1024 / ByteRate;
-				info_str = Time + " minutes at " + TSProfileDefault + " Quality";
-				info = info_str;
+				info = Time + " minutes at " + TSProfileDefault + " Quality";
 			}
 			catch
 			{
