@@ -89,7 +89,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 
 		private void InitPageObjects()
 		{
-			string TmpStr = default(string);
+			string TmpStr = null;
 
 			try
 			{
@@ -180,7 +180,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 		private void PopulateStreamingQualityBox()
 		{
 			uint NumProfiles;
-			string ProfilesInXml = default(string);
+			string ProfilesInXml = null;
 
 			try
 			{

@@ -198,8 +198,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
             string VideoBitrate;
 			ulong ByteRate;
 
-			string ProfilesInXML = default(string);
-			string TSProfileDefault = default(string);
+			string ProfilesInXML = null;
+			string TSProfileDefault = null;
 
 			try
 			{
