@@ -61,10 +61,10 @@ namespace RalnoVia.BeyondTV.WebAdmin {
 
                 if (PrefDecoderBox.Items.Count == 0)
                 {
-                    string s = null;
-                    pConfig.GetPropertyBagCollection ("Decoders", ref s);
+                    string decodersXml = null;
+                    pConfig.GetPropertyBagCollection ("Decoders", ref decodersXml);
                     SSPropsCollection coll = new SSPropsCollectionClass ();
-                    coll.Deserialize (s);
+                    coll.Deserialize (decodersXml);
                     UInt32 count;
                     coll.GetCount (out count);
 
@@ -84,18 +84,18 @@ namespace RalnoVia.BeyondTV.WebAdmin {
                             guidString = guidSource.Trim("{}".ToCharArray());
                             if (guidString != Guid.Empty.ToString ())
                             {
-                                string s2;
-                                s2 = "Software\\Classes\\CLSID\\{" + guidString + "}";
-                                RegistryKey key = Registry.LocalMachine.OpenSubKey(s2);
+                                string keyPath;
+                                keyPath = "Software\\Classes\\CLSID\\{" + guidString + "}";
+                                RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath);
                                 if (key == null)
                                     continue;
                                 key.Close();
                             }
                             try
                             {
-                                string s1;
-                                p.GetProperty("Filter Name", out s1);
-                                ListItem li = new ListItem(s1, s1);
+                                string filterName;
+                                p.GetProperty("Filter Name", out filterName);
+                                ListItem li = new ListItem(filterName, filterName);
                                 PrefDecoderBox.Items.Add(li);
                             }
                             catch {};
