@@ -340,12 +340,12 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 {
                     _lineup.ItemByIndex(i, ref prop);
 
-                    if (i % 100 == 0)
+                    if (i % _channelsPerPage == 0)
                     {
                         prop.GetProperty("TMSChannel", out firstStation);
                     }
                     
-                    if ((i % 100 == 99) || (i == (count - 1)))
+                    if ((i % _channelsPerPage == _channelsPerPage - 1) || (i == (count - 1)))
                     {
                         prop.GetProperty("TMSChannel", out lastStation);
                         ListItem item = new ListItem();
