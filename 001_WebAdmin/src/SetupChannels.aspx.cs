@@ -231,8 +231,8 @@ namespace RalnoVia.BeyondTV.WebAdmin
                 PVSCOMBaseLib.SSProps prop = null;
                 HtmlTableRow channelRow;
                 HtmlTableCell tableCell;
-                TextBox textBox;
-                TextBox textBox2;
+                TextBox stationNameBox;
+                TextBox callsignBox;
                 CheckBox checkbox;
                 CheckBox delete;
                 
@@ -257,11 +257,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     {
                         cellValue = "";
                     }
-                    textBox = new TextBox();
-                    textBox.ID = "stationname_" + i.ToString();
-                    textBox.Text = cellValue;
-                    tableCell.Controls.Add(textBox);
-                    textBox.Enabled = !Convert.ToBoolean(dotNetLineup);
+                    stationNameBox = new TextBox();
+                    stationNameBox.ID = "stationname_" + i.ToString();
+                    stationNameBox.Text = cellValue;
+                    tableCell.Controls.Add(stationNameBox);
+                    stationNameBox.Enabled = !Convert.ToBoolean(dotNetLineup);
                     channelRow.Cells.Add(tableCell);
 
                     //get call sign value from lineup
@@ -274,11 +274,11 @@ namespace RalnoVia.BeyondTV.WebAdmin
                     {
                         cellValue = "";
                     }
-                    textBox2 = new TextBox();
-                    textBox2.ID = "callsign_" + i.ToString();
-                    textBox2.Text = cellValue;
-                    tableCell.Controls.Add(textBox2);
-                    textBox2.Enabled = !Convert.ToBoolean(dotNetLineup);
+                    callsignBox = new TextBox();
+                    callsignBox.ID = "callsign_" + i.ToString();
+                    callsignBox.Text = cellValue;
+                    tableCell.Controls.Add(callsignBox);
+                    callsignBox.Enabled = !Convert.ToBoolean(dotNetLineup);
                     channelRow.Cells.Add(tableCell);
 
                     //get "hide" value from lineup
