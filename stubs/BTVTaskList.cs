@@ -11,11 +11,11 @@ namespace BTVTaskLib
 {
     public enum SSTASK_STATE
     {
-        TSTAT_WAITING = 0, SSTASK_WAITING = 0,
-        TSTAT_RUNNING = 1, SSTASK_RUNNING = 1,
-        TSTAT_SUCCESS = 2, SSTASK_SUCCESS = 2,
-        TSTAT_FAILED = 3, SSTASK_FAILURE = 3,
-        TSTAT_ABORTED = 4, SSTASK_ABORTED = 4
+        SSTASK_WAITING = 0,
+        SSTASK_RUNNING = 1,
+        SSTASK_SUCCESS = 2,
+        SSTASK_FAILURE = 3,
+        SSTASK_ABORTED = 4
     }
 }
 

@@ -144,19 +144,19 @@ namespace RalnoVia.BeyondTV.WebAdmin
 							string TaskStateString ;
 							switch( TaskState )
 							{
-								case BTVTaskLib.SSTASK_STATE.TSTAT_WAITING:
+								case BTVTaskLib.SSTASK_STATE.SSTASK_WAITING:
 									TaskStateString = "WAITING";
 									break;
-								case BTVTaskLib.SSTASK_STATE.TSTAT_RUNNING:
+								case BTVTaskLib.SSTASK_STATE.SSTASK_RUNNING:
 									TaskStateString = "RUNNING";
 									StartString ="<li>Started at: "+TaskStart.ToString();
 									break;
-								case BTVTaskLib.SSTASK_STATE.TSTAT_SUCCESS:
+								case BTVTaskLib.SSTASK_STATE.SSTASK_SUCCESS:
 									TaskStateString = "SUCCESS";
 									StartString ="<li>Started at: "+TaskStart.ToString();
 									EndString = "<li>Finished at: "+TaskEnd.ToString();
 									break;
-								case BTVTaskLib.SSTASK_STATE.TSTAT_FAILED:
+								case BTVTaskLib.SSTASK_STATE.SSTASK_FAILURE:
 									TaskStateString = "FAILURE";
 									StartString ="<li>Started at: "+TaskStart.ToString();
 									EndString = "<li>Failed at: "+TaskEnd.ToString();
@@ -165,7 +165,7 @@ namespace RalnoVia.BeyondTV.WebAdmin
 										ErrorString = "<li> Error: "+HttpUtility.HtmlEncode(TaskStatusString);
 									}
 									break;
-								case BTVTaskLib.SSTASK_STATE.TSTAT_ABORTED:
+								case BTVTaskLib.SSTASK_STATE.SSTASK_ABORTED:
 									TaskStateString = "ABORTED";
 									EndString ="<li>Aborted at: "+TaskEnd.ToString();
 									break;
