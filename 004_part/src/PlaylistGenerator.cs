@@ -146,15 +146,15 @@ namespace RalnoVia
 
 			public void CalculateTimeSpan()
 			{
-				TimeSpan	ts2			= new TimeSpan(StartTimeBegin);
-				sStartBegin				= ts2.ToString();
-				ts2						= new TimeSpan(StartTimeEnd);
-				sStartEnd				= ts2.ToString();
+				TimeSpan	ts			= new TimeSpan(StartTimeBegin);
+				sStartBegin				= ts.ToString();
+				ts						= new TimeSpan(StartTimeEnd);
+				sStartEnd				= ts.ToString();
 
-				ts2						= new TimeSpan(EndTimeBegin);
-				sEndBegin				= ts2.ToString();
-				ts2						= new TimeSpan(EndTimeEnd);
-				sEndEnd					= ts2.ToString();
+				ts						= new TimeSpan(EndTimeBegin);
+				sEndBegin				= ts.ToString();
+				ts						= new TimeSpan(EndTimeEnd);
+				sEndEnd					= ts.ToString();
 			}
 
 			public int CompareTo(Object obj)
