@@ -1035,8 +1035,7 @@ namespace RalnoVia
 
 			ScoreInstances(aFinalInstances);
 
-			IComparer	ic2					= new CommercialInstanceTimeComparer();
-			aFinalInstances.Sort(ic2);
+			aFinalInstances.Sort(new CommercialInstanceTimeComparer());
 
 			foreach (CommercialInstance ci in aFinalInstances)
 				ci.CalculateTimeSpan();
@@ -1303,7 +1302,6 @@ namespace RalnoVia
 
 		public ArrayList GenerateBreaks(ArrayList aInstances)
 		{
-			ArrayList		aFinalBreaks;
 			ArrayList		aSortedInstances;
 			ArrayList		aGroupedInstances;
 			ArrayList		aTopInstances;
@@ -1325,12 +1323,9 @@ namespace RalnoVia
 			aGroupedInstances	= RemoveOutliers(aGroupedInstances);
 			aGroupedInstances	= ExpandBreaks(aGroupedInstances);
 
-			IComparer	ic					= new CommercialBreakTimeComparer();
-			aGroupedInstances.Sort(ic);
+			aGroupedInstances.Sort(new CommercialBreakTimeComparer());
 
-			aFinalBreaks		= aGroupedInstances;
-
-			return aFinalBreaks;
+			return aGroupedInstances;
 		}
 
 		private ArrayList RemoveOutliers(ArrayList aBreaks)
