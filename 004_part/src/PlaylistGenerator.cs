@@ -339,8 +339,8 @@ namespace RalnoVia
 			ArrayList			aSilentFrames;
 			ArrayList			aBlackFrames;
 			XmlTextReader		xml;
-			double				dMax					= double.MaxValue;
-			double				dMin					= double.MinValue;
+			double				dMinLevel				= double.MaxValue;
+			double				dMaxLevel				= double.MinValue;
 			FrameStats			fs;
 			double				dMinBlackLevel			= double.MaxValue;
 
@@ -366,10 +366,10 @@ namespace RalnoVia
 					aSilentFrames.Add(fs);
 				}
 
-				if (dMax > fs.dLevel)
-					dMax				= fs.dLevel;
-				if (dMin < fs.dLevel)
-					dMin				= fs.dLevel;
+				if (dMinLevel > fs.dLevel)
+					dMinLevel			= fs.dLevel;
+				if (dMaxLevel < fs.dLevel)
+					dMaxLevel			= fs.dLevel;
 			}
 			xml.Close();
 
