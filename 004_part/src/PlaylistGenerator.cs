@@ -1460,17 +1460,17 @@ namespace RalnoVia
 
 			// The utilization ratio is the combined length of the instances divided by the overall length
 			// of the break.
-			long		qwDarkAndSilenceRatio;
+			long		qwInstancesLength;
 
 			foreach (CommercialBreak2 cb in aBreaksCloned)
 			{
-				qwDarkAndSilenceRatio		= 0;
+				qwInstancesLength			= 0;
 				foreach (CommercialInstance ci in cb.aInstances)
 				{
-					qwDarkAndSilenceRatio		+= (ci.EndTimeEnd - ci.StartTimeBegin);
+					qwInstancesLength			+= (ci.EndTimeEnd - ci.StartTimeBegin);
 				}
 
-				cb.dUtilizationRatio		= (double) qwDarkAndSilenceRatio / (double) (cb.qwEnd - cb.qwStart);
+				cb.dUtilizationRatio		= (double) qwInstancesLength / (double) (cb.qwEnd - cb.qwStart);
 			}
 
 
