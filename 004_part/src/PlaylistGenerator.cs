@@ -1728,9 +1728,9 @@ namespace RalnoVia
 			}
 
 
-			bool	bCouldBeTheLast;
+			bool	bMerged;
 
-			bCouldBeTheLast		= false;
+			bMerged				= false;
 
 			do
 			{
@@ -1745,7 +1745,7 @@ namespace RalnoVia
 					}
 
 					bFound		= false;
-					bCouldBeTheLast		= false;
+					bMerged		= false;
 					foreach (CommercialBreak2 c2 in aFinalBreaks)
 					{
 						if ( (c2.qwStart >= 1500000000) && (c2.qwEnd <= (qwDuration-1500000000)) )
@@ -1765,7 +1765,7 @@ namespace RalnoVia
 								aFinalBreaks.Add(cb);
 
 								bFound		= true;
-								bCouldBeTheLast = true;
+								bMerged = true;
 								break;
 							}
 						}
@@ -1775,10 +1775,10 @@ namespace RalnoVia
 						aFinalBreaks.Add(c1);				
 				}
 
-				if (bCouldBeTheLast)
+				if (bMerged)
 					aGroupedInstances		= (ArrayList) aFinalBreaks.Clone();
 
-			} while (bCouldBeTheLast);
+			} while (bMerged);
 
 			
 			aFinalBreaks.Sort(new CommercialBreakTimeComparer());
