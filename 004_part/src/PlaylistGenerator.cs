@@ -436,7 +436,7 @@ namespace RalnoVia
 
 		private void CorrelateAVStats(ArrayList aSilentFrames, ArrayList aBlackFrames)
 		{
-			ArrayList		IndexesToRemove		= new ArrayList();
+			ArrayList		aToRemove			= new ArrayList();
 			int				i;
 			FrameStats		fs2;
 
@@ -448,24 +448,24 @@ namespace RalnoVia
 					
 				if (i >= 0)
 				{
-					IndexesToRemove.Add(fs);
+					aToRemove.Add(fs);
 				}
 				else
 				{
 					fs2			= (FrameStats) aSilentFrames[~i];
 					if (fs2.qwTimestamp >= (fs.qwTimestamp + 400000))
 					{
-						IndexesToRemove.Add(fs);
+						aToRemove.Add(fs);
 					}
 				}
 			}
 
-			foreach (FrameStats fs in IndexesToRemove)
+			foreach (FrameStats fs in aToRemove)
 			{
 				aBlackFrames.Remove(fs);
 			}
 
-			IndexesToRemove.Clear();
+			aToRemove.Clear();
 
 			foreach (FrameStats fs in aSilentFrames)
 			{
@@ -475,19 +475,19 @@ namespace RalnoVia
 
 				if (i >= 0)
 				{
-					IndexesToRemove.Add(fs);
+					aToRemove.Add(fs);
 				}
 				else
 				{
 					fs2		= (FrameStats) aBlackFrames[~i];
 					if (fs2.qwTimestamp >= (fs.qwTimestamp + 400000))
 					{
-						IndexesToRemove.Add(fs);
+						aToRemove.Add(fs);
 					}
 				}
 
 			}
-			foreach (FrameStats fs in IndexesToRemove)
+			foreach (FrameStats fs in aToRemove)
 			{
 				aSilentFrames.Remove(fs);
 			}
@@ -1045,17 +1045,17 @@ namespace RalnoVia
 
 		private void RemoveLogoedInstances(ArrayList aInstances)
 		{
-			ArrayList	IndexesToRemove		= new ArrayList();
+			ArrayList	aToRemove			= new ArrayList();
 
 			foreach (CommercialInstance ci in aInstances)
 			{
 				if (ci.LogoRate > dLogoRateThreshold)
 				{
-					IndexesToRemove.Add(ci);
+					aToRemove.Add(ci);
 				}		
 			}
             
-			foreach(CommercialInstance ci in IndexesToRemove)
+			foreach(CommercialInstance ci in aToRemove)
 			{
 				aInstances.Remove(ci);
 			}
@@ -1066,7 +1066,7 @@ namespace RalnoVia
 			ArrayList	aFinalCandidates			= new ArrayList();
 			ArrayList	aAudioCandidatesToRemove	= new ArrayList();
 			ArrayList	aVideoCandidatesToRemove	= new ArrayList();
-			ArrayList	IndexesToRemove				= new ArrayList();
+			ArrayList	aToRemove					= new ArrayList();
 			long		qwBegin;
 			long		qwEnd;
 
@@ -1087,14 +1087,14 @@ namespace RalnoVia
 						{
 							ci1.AlignedAudio		= true;
 							aFinalCandidates.Add(ci1);
-							IndexesToRemove.Add(ci1);
+							aToRemove.Add(ci1);
 							aAudioCandidatesToRemove.Add(ci2);
 						}
 					}
 				}	
 			}
 
-			foreach (CommercialInstance ci in IndexesToRemove)
+			foreach (CommercialInstance ci in aToRemove)
 			{
 				aVideoCandidates.Remove(ci);
 			}
@@ -1105,7 +1105,7 @@ namespace RalnoVia
 
 
 			// Remove all unaligned audio with mixed video
-			IndexesToRemove.Clear();
+			aToRemove.Clear();
 
 			foreach (CommercialInstance ci1 in aVideoCandidates)
 			{
@@ -1131,11 +1131,11 @@ namespace RalnoVia
 				if (!bAdd)
 				{
 					aFinalCandidates.Add(ci1);
-					IndexesToRemove.Add(ci1);
+					aToRemove.Add(ci1);
 				}
 			}
 
-			foreach (CommercialInstance ci in IndexesToRemove)
+			foreach (CommercialInstance ci in aToRemove)
 			{
 				aVideoCandidates.Remove(ci);
 			}
@@ -1143,7 +1143,7 @@ namespace RalnoVia
 
 			// Modified from above to handle all black/silence combination
 
-			IndexesToRemove.Clear();
+			aToRemove.Clear();
 
 			foreach (CommercialInstance ci2 in aAudioCandidates)
 			{
@@ -1169,11 +1169,11 @@ namespace RalnoVia
 				if (!bAdd)
 				{
 					aFinalCandidates.Add(ci2);
-					IndexesToRemove.Add(ci2);
+					aToRemove.Add(ci2);
 				}
 
 			}
-			foreach (CommercialInstance ci in IndexesToRemove)
+			foreach (CommercialInstance ci in aToRemove)
 			{
 				aAudioCandidates.Remove(ci);
 			}
@@ -1186,7 +1186,7 @@ namespace RalnoVia
 			aRemaining.AddRange(aVideoCandidates);
 			aRemaining.Sort();
 
-			IndexesToRemove.Clear();
+			aToRemove.Clear();
 			foreach (CommercialInstance ci3 in aRemaining)
 			{
 				long		qwVideoBegin;
@@ -1211,7 +1211,7 @@ namespace RalnoVia
 				if (!bAdd)
 				{
 					aFinalCandidates.Add(ci3);
-					IndexesToRemove.Add(ci3);
+					aToRemove.Add(ci3);
 				}
 			}
 
