@@ -1649,35 +1649,35 @@ namespace RalnoVia
 					}
 
 
-					long			qwTemp		= long.MaxValue;
-					CommercialInstance ciMax    = new CommercialInstance();
+					long			qwMin		= long.MaxValue;
+					CommercialInstance ciMin    = new CommercialInstance();
 
 					foreach (CommercialInstance ci in cb1.aInstances)
 					{
-						if (ci.StartTimeBegin < qwTemp)
+						if (ci.StartTimeBegin < qwMin)
 						{
-							ciMax		= ci;
-							qwTemp		= ci.StartTimeBegin;
+							ciMin		= ci;
+							qwMin		= ci.StartTimeBegin;
 						}
 					}
 
 
-					if (!AreBordersSeparated(br.qwStart, br.qwEnd, ciMax.StartTimeBegin, ciMax.StartTimeEnd) )
+					if (!AreBordersSeparated(br.qwStart, br.qwEnd, ciMin.StartTimeBegin, ciMin.StartTimeEnd) )
 						continue;
 
-					if ( ( (ciMax.StartTimeBegin < qwHigh1) && (ciMax.StartTimeEnd > qwLow1) ) ||
-						( (ciMax.StartTimeBegin < qwHigh2) && (ciMax.StartTimeEnd > qwLow2) ) ||
-						( (ciMax.StartTimeBegin < qwHigh3) && (ciMax.StartTimeEnd > qwLow3) ) )
+					if ( ( (ciMin.StartTimeBegin < qwHigh1) && (ciMin.StartTimeEnd > qwLow1) ) ||
+						( (ciMin.StartTimeBegin < qwHigh2) && (ciMin.StartTimeEnd > qwLow2) ) ||
+						( (ciMin.StartTimeBegin < qwHigh3) && (ciMin.StartTimeEnd > qwLow3) ) )
 					{
 						CommercialInstance	ci3;
 						ci3					= new CommercialInstance();
 						ci3.StartTimeBegin	= br.qwStart;
 						ci3.StartTimeEnd	= br.qwEnd;
-						ci3.EndTimeBegin	= ciMax.StartTimeBegin;
-						ci3.EndTimeEnd		= ciMax.StartTimeEnd;
+						ci3.EndTimeBegin	= ciMin.StartTimeBegin;
+						ci3.EndTimeEnd		= ciMin.StartTimeEnd;
 
 						ci3.StartType		= BorderType.Region;
-						ci3.EndType			= ciMax.StartType;
+						ci3.EndType			= ciMin.StartType;
 
 						cb1.aInstances.Add(ci3);
 						cb1.CalculateBoundaries();
