@@ -1111,12 +1111,12 @@ namespace RalnoVia
 			{
 				long		qwAudioBegin;
 				long		qwAudioEnd;
-				bool		bAdd;
+				bool		bSkip;
 
 				qwBegin				= ci1.StartTimeEnd + 5000000;
 				qwEnd				= ci1.EndTimeBegin - 5000000;
 
-				bAdd				= false;
+				bSkip				= false;
 				foreach (CommercialInstance ci2 in aAudioCandidates)
 				{
 					qwAudioBegin		= ci2.StartTimeBegin;
@@ -1124,11 +1124,11 @@ namespace RalnoVia
 
 					if ( (qwAudioBegin < qwEnd) && (qwAudioEnd > qwBegin) )
 					{
-						bAdd			= true;
+						bSkip			= true;
 						break;
 					}
 				}
-				if (!bAdd)
+				if (!bSkip)
 				{
 					aFinalCandidates.Add(ci1);
 					aToRemove.Add(ci1);
@@ -1149,12 +1149,12 @@ namespace RalnoVia
 			{
 				long		qwVideoBegin;
 				long		qwVideoEnd;
-				bool		bAdd;
+				bool		bSkip;
 
 				qwBegin				= ci2.StartTimeEnd + 5000000;
 				qwEnd				= ci2.EndTimeBegin - 5000000;
 
-				bAdd				= false;
+				bSkip				= false;
 				foreach (CommercialInstance ci1 in aVideoCandidates)
 				{
 					qwVideoBegin		= ci1.StartTimeBegin;
@@ -1162,11 +1162,11 @@ namespace RalnoVia
 
 					if ( (qwVideoBegin < qwEnd) && (qwVideoEnd > qwBegin) )
 					{
-						bAdd			= true;
+						bSkip			= true;
 						break;
 					}
 				}
-				if (!bAdd)
+				if (!bSkip)
 				{
 					aFinalCandidates.Add(ci2);
 					aToRemove.Add(ci2);
@@ -1191,12 +1191,12 @@ namespace RalnoVia
 			{
 				long		qwVideoBegin;
 				long		qwVideoEnd;
-				bool		bAdd;
+				bool		bSkip;
 
 				qwBegin				= ci3.StartTimeEnd + 5000000;
 				qwEnd				= ci3.EndTimeBegin - 5000000;
 
-				bAdd				= false;
+				bSkip				= false;
 				foreach (CommercialInstance ci4 in aFinalCandidates)
 				{
 					qwVideoBegin		= ci4.StartTimeBegin;
@@ -1204,11 +1204,11 @@ namespace RalnoVia
 
 					if ( (qwVideoBegin < qwEnd) && (qwVideoEnd > qwBegin) )
 					{
-						bAdd			= true;
+						bSkip			= true;
 						break;
 					}
 				}
-				if (!bAdd)
+				if (!bSkip)
 				{
 					aFinalCandidates.Add(ci3);
 					aToRemove.Add(ci3);
@@ -2072,21 +2072,21 @@ namespace RalnoVia
 						 ( (ci2.StartTimeBegin < qwHigh2) && (ci2.StartTimeEnd > qwLow2) ) ||
 						 ( (ci2.StartTimeBegin < qwHigh3) && (ci2.StartTimeEnd > qwLow3) ) )
 					{
-						bool	bAdd		= false;
+						bool	bSkip		= false;
 						foreach (CommercialInstance ci3 in aInstances)
 						{
 							if ( (ci3.StartTimeEnd < ci2.StartTimeBegin) &&
 								(ci3.EndTimeBegin > ci.EndTimeEnd) )
 							{
-								bAdd				= true;
+								bSkip				= true;
 								break;
 							}
 						}
 
 						if ( AreBordersSeparated(ci.EndTimeBegin, ci.EndTimeEnd, ci2.StartTimeBegin, ci2.StartTimeEnd) == false)
-							bAdd		= true;
+							bSkip		= true;
 
-						if (bAdd == false)
+						if (bSkip == false)
 						{
 							CommercialInstance	civ = new CommercialInstance();
 							civ.StartTimeBegin		= ci.EndTimeBegin;
@@ -2119,21 +2119,21 @@ namespace RalnoVia
 							( (br.qwStart < qwHigh2) && (br.qwEnd > qwLow2) ||
 							  ( (br.qwStart < qwHigh3) && (br.qwEnd > qwLow3) ) ) )
 						{
-							bool	bAdd		= false;
+							bool	bSkip		= false;
 							foreach (CommercialInstance ci2 in aInstances)
 							{
 								if ( (ci2.StartTimeEnd < br.qwStart) &&
 									(ci2.EndTimeBegin > ci.EndTimeEnd) )
 								{
-									bAdd				= true;
+									bSkip				= true;
 									break;
 								}
 							}
 							
 							if ( AreBordersSeparated(ci.EndTimeBegin, ci.EndTimeEnd, br.qwStart, br.qwEnd) == false)
-								bAdd		= true;
+								bSkip		= true;
 
-							if (bAdd == false)
+							if (bSkip == false)
 							{
 								civ						= new CommercialInstance();
 								civ.StartTimeBegin		= ci.EndTimeBegin;
@@ -2192,13 +2192,13 @@ namespace RalnoVia
 						 (ci.StartTimeBegin < qwHigh2) && (ci.StartTimeEnd > qwLow2) ||
 						 (ci.StartTimeBegin < qwHigh3) && (ci.StartTimeEnd > qwLow3) )
 					{
-						bool	bAdd		= false;
+						bool	bSkip		= false;
 						foreach (CommercialInstance ci2 in aInstances)
 						{
 							if ( (ci2.StartTimeEnd < ci.StartTimeBegin) &&
 								(ci2.EndTimeBegin > br.qwEnd) )
 							{
-								bAdd				= true;
+								bSkip				= true;
 								break;
 							}
 						}
@@ -2208,15 +2208,15 @@ namespace RalnoVia
 							if ( (ci2.StartTimeEnd < ci.StartTimeBegin) &&
 								(ci2.EndTimeBegin > br.qwEnd) )
 							{
-								bAdd				= true;
+								bSkip				= true;
 								break;
 							}
 						}
 
 						if (AreBordersSeparated(br.qwStart, br.qwEnd, ci.StartTimeBegin, ci.StartTimeEnd) == false)
-							bAdd		= true;
+							bSkip		= true;
 
-						if (bAdd == false)
+						if (bSkip == false)
 						{
 							CommercialInstance	civ = new CommercialInstance();
 							civ.StartTimeBegin		= br.qwStart;
